@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Builder UI component whose Unity callbacks currently hold no logic.
+/// </summary>
+public class BuilderUI : MonoBehaviour {
+
+    public BuilderUI() {
+    }
+
+    void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}
