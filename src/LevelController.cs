@@ -169,7 +169,7 @@ public class LevelController : MonoBehaviour
     public void LoadLevel()
     {
         levelLoadPanel.SetActive(false);
-        SceneManager.LoadScene("Builder_Scene");
+        SceneManager.LoadScene("Builder Scene");
     }
 
     public void SetLevelName(string _name)

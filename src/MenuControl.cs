@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-  public enum MenuStage { None, Off, Prompt, Settings, Exit };
-  public enum SettingsStage { Title, Sub };
+  public enum MenuStage { None, Off, Prompt, Settings, Exit, Title, Dialog };
+  public enum SettingsStage { Title, Sub, Gameplay, Graphics };
 
   public class MenuControl : MonoBehaviour
   {

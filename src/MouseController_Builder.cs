@@ -78,7 +78,7 @@ public class MouseController_Builder : MonoBehaviour {
             tiles.Clear();
             for (int j = 0; j < cursors.Count; j++)
             {
-                SimplePool.Despawn(cursors[j]);
+                ObjectPool.Despawn(cursors[j]);
             }
             cursors.Clear();
             return;
@@ -188,13 +188,13 @@ public class MouseController_Builder : MonoBehaviour {
 
         for (int i = 0; i < cursors.Count; i++)
         {
-            SimplePool.Despawn(cursors[i]);
+            ObjectPool.Despawn(cursors[i]);
         }
         cursors.Clear();
         
         for (int i = 0; i < tiles.Count; i++)
         {
-            GameObject go = SimplePool.Spawn(cursor, new Vector3(tiles[i].X, 0f, tiles[i].Z), Quaternion.identity);
+            GameObject go = ObjectPool.Spawn(cursor, new Vector3(tiles[i].X, 0f, tiles[i].Z), Quaternion.identity);
             // Keeping the world position leaves the cursor where it was spawned.
             go.transform.SetParent(transform, true);
             cursors.Add(go);

@@ -1,0 +1,1 @@
+public enum CameraDirection { All, North, East, South, West }

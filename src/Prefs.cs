@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public static class Prefs
+{
+	public static int GetInt(string key)
+	{
+		return PlayerPrefs.GetInt(key);
+	}
+
+	public static void SetInt(string key, int value)
+	{
+		PlayerPrefs.SetInt(key, value);
+	}
+
+	public static string GetString(string key)
+	{
+		return PlayerPrefs.GetString(key);
+	}
+
+	public static void SetString(string key, string value)
+	{
+		PlayerPrefs.SetString(key, value);
+	}
+}

@@ -1,0 +1,1 @@
+public enum RelicType { Normal, Cage, Full, Cube, Sun, Particle }

@@ -1,0 +1,20 @@
+// Stand-in for the engine's quality settings and a few of its enums: the values are kept, nothing is rendered.
+namespace UnityEngine
+{
+	public enum ShadowQuality { Disable, HardOnly, All }
+
+	public enum ShadowResolution { Low, Medium, High, VeryHigh }
+
+	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+
+	[System.Flags]
+	public enum HideFlags { None = 0, HideAndDontSave = 61 }
+
+	public static class QualitySettings
+	{
+		public static int vSyncCount { get; set; }
+		public static ShadowQuality shadows { get; set; }
+		public static ShadowResolution shadowResolution { get; set; }
+		public static int shadowCascades { get; set; }
+	}
+}
