@@ -55,9 +55,9 @@ public class Path_AStar
 		return Math.Abs(a.X - b.X) + Math.Abs(a.Z - b.Z);
 	}
 
-	// The next tile along the path, the start first; null once the path is used up.
+	// The next tile along the path, the start first; null once it is used up. Enemy also keeps a failed search, so no path gives null too.
 	public Tile GetNextTile()
 	{
-		return path.Count == 0 ? null : path.Dequeue();
+		return path == null || path.Count == 0 ? null : path.Dequeue();
 	}
 }
