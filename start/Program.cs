@@ -14,7 +14,11 @@ public static class Driver
 		if (args.Length > 0) SceneManager.LoadScene(args[0]);
 		else SceneManager.LoadScene(0);
 		string line;
-		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) Run(line);
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			try { Run(line); }
+			catch (Exception e) { Debug.LogError(e.Message); }
+		}
 		Step(60);
 		Engine.Quit();
 	}
@@ -33,7 +37,7 @@ public static class Driver
 		for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Frame();
 	}
 
-	// Return, hold UpArrow 30, hold mouse 0, release mouse 0, wait 120, mouse 400 300, click 0, scroll 1,
+	// Return, hold UpArrow 30, hold mouse 0 (until release mouse 0), wait 120, mouse 400 300, click 0, scroll 1,
 	// press Save Button, select Type Dropdown 2, type Door Index Field 3.
 	public static void Run(string line)
 	{
@@ -44,28 +48,28 @@ public static class Driver
 		{
 			case "wait": Step(int.Parse(w[1])); break;
 			case "mouse": Input.SetMousePosition(new Vector3(F(w[1]), F(w[2]), 0)); Step(1); break;
-			case "click": Hold(w, 1, true); Step(1); Hold(w, 1, false); Step(1); break;
+			case "click": Run("hold mouse " + w[1] + " 1"); break;
 			case "hold":
-				Hold(w, 1, true);
-				if (w[1] == "mouse" || w.Length < 3) { Step(1); break; }
-				Step(int.Parse(w[2])); Hold(w, 1, false); Step(1); break;
-			case "release": Hold(w, 1, false); Step(1); break;
+				int n = w[1] == "mouse" ? 3 : 2;
+				Hold(w, true);
+				if (w.Length <= n) { Step(1); break; }
+				Step(int.Parse(w[n])); Hold(w, false); Step(1); break;
+			case "release": Hold(w, false); Step(1); break;
 			case "scroll": Input.SetAxis("Mouse ScrollWheel", F(w[1])); Step(1); Input.SetAxis("Mouse ScrollWheel", 0); break;
 			case "press": Ui(string.Join(" ", w, 1, w.Length - 1), null, null); break;
 			case "select": Ui(name, go => go.GetComponent<Dropdown>().value = int.Parse(last), last); break;
 			case "type": Ui(name, go => go.GetComponent<InputField>().text = last, last); break;
-			default: Hold(w, 0, true); Step(1); Hold(w, 0, false); Step(1); break;
+			default: Run("hold " + w[0] + " 1"); break;
 		}
 	}
 
 	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-	// w[i] is a key name, or "mouse" followed by a button (click takes the button alone).
-	static void Hold(string[] w, int i, bool held)
+	// w[1] is a key name, or "mouse" and a button.
+	static void Hold(string[] w, bool held)
 	{
-		if (w[0] == "click") Input.SetMouseButton(int.Parse(w[1]), held);
-		else if (w[i] == "mouse") Input.SetMouseButton(int.Parse(w[i + 1]), held);
-		else Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[i], true), held);
+		if (w[1] == "mouse") Input.SetMouseButton(int.Parse(w[2]), held);
+		else Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), held);
 	}
 
 	// Sets an active UI object by name and calls the handler its scene wired to it, during a frame as the UI does.
@@ -86,6 +90,6 @@ public static class Driver
 			catch (Exception e) { Debug.LogError(e.ToString()); }
 		};
 		Engine.OnFrame += h;
-		Step(1);
+		Engine.Frame();
 	}
 }

@@ -157,8 +157,8 @@ public static class Scenes
 		Set(gc.Get<Teleport>(), "onEmissionColors", colors);
 		Set(gc.Get<CubeActivation>(), "cubesForActivating", helpers);
 		Set(gc.Get<EnemyController>(), "enemyPrefab", enemy);
-		foreach (Component c in new Component[] { gc.Get<CubeDeath>(), gc.Get<CubeReturn>(), gc.Get<CubePortal>(), gc.Get<CubeDoor>(), gc.Get<CubeSwap>() })
-			UI(c);
+		UI(gc.Get<CubeDeath>());
+		UI(gc.Get<CubeSwap>());
 
 		GameObject pc = Obj("Particles", null, typeof(ParticleController));
 		Set(pc.Get<ParticleController>(), "particlesTrans", pc.transform);
@@ -229,7 +229,9 @@ public static class Scenes
 		Transform[] d = Enumerable.Range(0, 5).Select(i => Obj("Direction " + i, dt).transform).ToArray();
 		for (int i = 1; i < 5; i++) d[i].rotation = Quaternion.Euler(0, 90 * (i - 1), 0);
 		GameObject cp = Obj("Camera Parent", null, typeof(CameraController_Builder));
-		MainCamera(cp.transform).orthographicSize = 20;
+		Camera cam = MainCamera(cp.transform);
+		cam.orthographic = true;
+		cam.orthographicSize = 20;
 		Set(cp.Get<CameraController_Builder>(), "directions", d);
 
 		GameObject gc = Obj("Controllers", null, typeof(ZoneController), typeof(CubeController), typeof(CubeNeighbours), typeof(CubeVisualsController),
@@ -269,43 +271,43 @@ public static class Scenes
 		Set(lc, "levelDropdown", levels);
 
 		Handlers["Type Dropdown"] = s => build.SetMode();
-		Button(ui, "Select Button", s => build.SetMode_Select());
-		Button(ui, "Cancel Mode Button", s => build.SetMode_Cancel());
-		Button(ui, "Zone Button", s => build.SetMode_Zone());
-		Button(doorPanel.transform, "Save Door Index Button", s => build.SaveDoorIndex());
-		Button(ui, "Relic Button", s => { build.SetMode_Relic("Relic"); mouse.SetCursorForObjects(cursors[types.Length]); mouse.SetDrag(false); });
-		Button(ui, "Start Button", s => { build.SetMode_Start("Start"); mouse.SetCursorForObjects(cursors[types.Length + 1]); mouse.SetDrag(false); });
-		Button(ui, "Cube Button", s => { build.SetMode_Cube("Cube"); mouse.SetCursorForObjects(cursors[types.Length + 2]); mouse.SetDrag(false); });
-		Button(ui, "Cage Button", s => build.SetRelicType(true));
-		Button(ui, "Particle Button", s => build.SetRelicType(false));
-		Button(ui, "Raise Height Button", s => build.RaiseTileHeight());
-		Button(ui, "Lower Height Button", s => build.LowerTileHeight());
-		Button(ui, "Next Color Button", s => build.NextColor());
-		Button(ui, "Previous Color Button", s => build.PreviousColor());
-		Button(ui, "Next Direction Button", s => CameraController_Builder.Instance.NextDirection());
-		Button(ui, "Previous Direction Button", s => CameraController_Builder.Instance.PreviousDirection());
-		Button(ui, "Save Button", s => lc.SaveButtonPressed());
-		Button(save.transform, "Save Level Button", s => lc.SaveLevel());
-		Button(save.transform, "Cancel Save Button", s => lc.CancelButtonPressed());
-		Button(ui, "Load Button", s => load.SetActive(true));
-		Button(load.transform, "Load Level Button", s => lc.LoadLevel());
-		Button(load.transform, "Cancel Load Button", s => lc.CancelButtonPressed());
+		Button(ui, "Select Button", build.SetMode_Select);
+		Button(ui, "Cancel Mode Button", build.SetMode_Cancel);
+		Button(ui, "Zone Button", build.SetMode_Zone);
+		Button(doorPanel.transform, "Save Door Index Button", build.SaveDoorIndex);
+		Button(ui, "Relic Button", () => { build.SetMode_Relic("Relic"); mouse.SetCursorForObjects(cursors[types.Length]); mouse.SetDrag(false); });
+		Button(ui, "Start Button", () => { build.SetMode_Start("Start"); mouse.SetCursorForObjects(cursors[types.Length + 1]); mouse.SetDrag(false); });
+		Button(ui, "Cube Button", () => { build.SetMode_Cube("Cube"); mouse.SetCursorForObjects(cursors[types.Length + 2]); mouse.SetDrag(false); });
+		Button(ui, "Cage Button", () => build.SetRelicType(true));
+		Button(ui, "Particle Button", () => build.SetRelicType(false));
+		Button(ui, "Raise Height Button", build.RaiseTileHeight);
+		Button(ui, "Lower Height Button", build.LowerTileHeight);
+		Button(ui, "Next Color Button", build.NextColor);
+		Button(ui, "Previous Color Button", build.PreviousColor);
+		Button(ui, "Next Direction Button", cp.Get<CameraController_Builder>().NextDirection);
+		Button(ui, "Previous Direction Button", cp.Get<CameraController_Builder>().PreviousDirection);
+		Button(ui, "Save Button", lc.SaveButtonPressed);
+		Button(save.transform, "Save Level Button", lc.SaveLevel);
+		Button(save.transform, "Cancel Save Button", lc.CancelButtonPressed);
+		Button(ui, "Load Button", () => load.SetActive(true));
+		Button(load.transform, "Load Level Button", lc.LoadLevel);
+		Button(load.transform, "Cancel Load Button", lc.CancelButtonPressed);
 		Obj("Level Name Field", save.transform, typeof(InputField));
 		Handlers["Level Name Field"] = s => lc.SetLevelName(s);
-		Button(ui, "Clear Button", s => lc.ClearLevel());
-		Button(ui, "Test Button", s => sc.TestButtonPressed());
-		Button(ui, "Test Build Button", s => lc.TestButtonPressed());
-		Button(ui, "Exit Button", s => lc.ExitBuilderButtonPressed());
-		Button(ui, "Play Level Button", s => sc.ExitBuilderScene());
-		Button(ui, "Reload Button", s => VisualsController.Instance.DestroyAllTileGameObjects());
+		Button(ui, "Clear Button", lc.ClearLevel);
+		Button(ui, "Test Button", sc.TestButtonPressed);
+		Button(ui, "Test Build Button", lc.TestButtonPressed);
+		Button(ui, "Exit Button", lc.ExitBuilderButtonPressed);
+		Button(ui, "Play Level Button", sc.ExitBuilderScene);
+		Button(ui, "Reload Button", gc.Get<VisualsController>().DestroyAllTileGameObjects);
 		doorPanel.SetActive(false);
 		save.SetActive(false);
 		load.SetActive(false);
 	}
 
-	static void Button(Transform parent, string name, Action<string> onClick)
+	static void Button(Transform parent, string name, Action onClick)
 	{
 		Obj(name, parent, typeof(Image));
-		Handlers[name] = onClick;
+		Handlers[name] = s => onClick();
 	}
 }
