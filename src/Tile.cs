@@ -100,9 +100,10 @@ public class Tile
 		return directionY == null ? 0 : directionY[d];
 	}
 
-	// Notifies even when nothing changed.
+	// Notifies only on a change: tiles re-applied unchanged keep their object, animation and button state.
 	public void ChangeTileTypeOrHeight(TileType type, int height)
 	{
+		if (VisibleType == type && VisibleY == height) return;
 		VisibleType = type;
 		VisibleY = height;
 		if (cbTileChanged != null) cbTileChanged(this);
