@@ -1,0 +1,167 @@
+using UnityEngine;
+using Xunit;
+
+// Zone 0 of "Level 0" with a saved zone past 8, so the tutorial locks no key.
+public class MovementTests
+{
+	public MovementTests()
+	{
+		Driver.Boot("Start");
+		Prefs.SetInt("Current_Zone", 9);
+		Play.Keys("wait 120", "Return", "wait 300");
+	}
+
+	// Each key is pressed for a frame and given time to finish.
+	static void Go(params string[] keys)
+	{
+		foreach (string k in keys) Play.Keys(k, "wait 30");
+	}
+
+	// The cube's tile, and where it is drawn.
+	static void At(int x, int z, float y)
+	{
+		Assert.Same(Play.Tile(x, z), Play.Cube.CurrTile);
+		Assert.Equal(new Vector3(x, y, z), CubeVisualsController.Instance.cubeMap[Play.Cube].transform.position);
+	}
+
+	static void Shows(int x, int z, TileType type, int y = 0)
+	{
+		Assert.Equal(type, Play.Tile(x, z).VisibleType);
+		Assert.Equal(y, Play.Tile(x, z).VisibleY);
+	}
+
+	[Fact]
+	public void ArrowsMoveTheCubeOneTileInTheCameraDirections()
+	{
+		Go("UpArrow", "RightArrow");
+		At(200, 16, 0.5f);
+		Go("DownArrow", "LeftArrow");
+		At(199, 15, 0.5f);
+		// Facing East, Up is x+1 and Right is z-1.
+		Go("A", "UpArrow", "RightArrow");
+		At(200, 14, 0.5f);
+	}
+
+	[Fact]
+	public void TurningTheCameraGivesTilesInRangeThatDirectionsTypeAndHeight()
+	{
+		Go("A");
+		Shows(202, 19, TileType.Normal, 1);
+		Go("A");
+		Shows(202, 19, TileType.Normal, 2);
+		Go("D", "D", "D");
+		Shows(202, 19, TileType.Empty);
+	}
+
+	[Fact]
+	public void QRaisesTheViewAndBringsItBack()
+	{
+		Transform cam = CameraController.Instance.transform;
+		Play.Keys("Q", "wait 300");
+		Assert.True(cam.position.y > 90);
+		Play.Keys("Q", "wait 600");
+		Assert.True(cam.position.y < 5);
+	}
+
+	[Fact]
+	public void CameraAndOrbFollowTheCube()
+	{
+		Go("UpArrow", "UpArrow", "UpArrow");
+		Play.Keys("wait 60");
+		Assert.Equal(new Vector3(199, 0.5f, 18), GameObject.Find("Orb").transform.position);
+		Assert.True(Vector3.Distance(new Vector3(199, 0.5f, 18), CameraController.Instance.transform.position) < 0.1f);
+	}
+
+	[Fact]
+	public void PulseShowsTheTilesAroundTheCubeThenHidesThem()
+	{
+		// R makes the cube's zone the saved one; the pulse only reaches the saved zone and the next.
+		Play.Keys("R", "wait 120", "E", "wait 60");
+		Shows(199, 22, TileType.Normal);
+		Shows(199, 6, TileType.Teleport);
+		Play.Keys("wait 240");
+		Shows(199, 22, TileType.Empty);
+		Shows(199, 6, TileType.Empty);
+	}
+
+	[Fact]
+	public void ArrivalShowsTilesInRangeAndHidesTilesOutOfRange()
+	{
+		Shows(199, 11, TileType.Teleport);
+		Shows(199, 21, TileType.Empty);
+		Go("UpArrow", "UpArrow");
+		Shows(199, 11, TileType.Empty);
+		Shows(199, 22, TileType.Normal);
+	}
+
+	[Fact]
+	public void TheCubeRidesATileWhoseHeightChanges()
+	{
+		Go("UpArrow", "UpArrow", "UpArrow", "RightArrow", "RightArrow", "RightArrow", "UpArrow");
+		At(202, 19, 0.5f);
+		Go("A");
+		At(202, 19, 1.5f);
+	}
+
+	[Fact]
+	public void ElevatorsLiftCubesTheirColourAllows()
+	{
+		Go("LeftArrow", "LeftArrow", "LeftArrow", "LeftArrow");
+		At(195, 15, 2.5f);
+		Go("RightArrow", "RightArrow", "RightArrow", "RightArrow", "UpArrow", "UpArrow", "RightArrow", "RightArrow", "RightArrow");
+		At(202, 17, 0.5f);
+		// The Yellow elevator refuses the white cube: it shakes back and can move on.
+		Go("RightArrow");
+		At(202, 17, 0.5f);
+		Go("LeftArrow");
+		At(201, 17, 0.5f);
+	}
+
+	[Fact]
+	public void AButtonShowsItsChildTilesUntilItIsReleased()
+	{
+		Go("UpArrow", "UpArrow", "LeftArrow", "LeftArrow", "LeftArrow");
+		Assert.True(Play.Tile(196, 17).ButtonActive);
+		Shows(195, 17, TileType.Normal);
+		Go("LeftArrow", "LeftArrow", "LeftArrow", "LeftArrow");
+		At(192, 17, 0.5f);
+		// Six tiles east the button leaves every range and is released.
+		Play.Keys("R", "wait 120");
+		Go("UpArrow", "UpArrow", "RightArrow", "RightArrow", "RightArrow", "LeftArrow", "LeftArrow", "LeftArrow");
+		Assert.False(Play.Tile(196, 17).ButtonActive);
+		Shows(195, 17, TileType.Empty);
+	}
+
+	[Fact]
+	public void ATeleportPadSendsTheCubeToItsLinkedPad()
+	{
+		Go("DownArrow", "DownArrow", "DownArrow", "DownArrow");
+		Play.Keys("wait 120");
+		At(199, 6, 0.5f);
+	}
+
+	[Fact]
+	public void TheWhiteCubeDropsBackInAndAColouredCubeIsGone()
+	{
+		Go("RightArrow", "RightArrow", "RightArrow", "RightArrow");
+		Play.Keys("wait 300");
+		At(199, 15, 0.5f);
+		// The Blue cube picked up on the way is placed to the right and walked off the edge.
+		Go("X", "S", "RightArrow", "Space");
+		Assert.Equal(2, CubeController.Instance.Cubes.Count);
+		Assert.Equal(CubeType.Blue, Play.Cube.CubeType);
+		Go("DownArrow", "DownArrow", "DownArrow", "DownArrow");
+		Play.Keys("wait 120");
+		Assert.Single(CubeController.Instance.Cubes);
+		Assert.Equal(CubeType.White, Play.Cube.CubeType);
+	}
+
+	[Fact]
+	public void RReturnsTheCubeToItsZonesReturnTile()
+	{
+		Go("LeftArrow", "LeftArrow", "LeftArrow", "LeftArrow");
+		At(195, 15, 2.5f);
+		Play.Keys("R", "wait 120");
+		At(199, 15, 0.5f);
+	}
+}
