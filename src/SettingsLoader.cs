@@ -67,7 +67,7 @@ using System.IO;
 
     public void SaveSettings (MenuStage menuStage)
     {
-      if (menuStage == MenuStage.None)
+      if (menuStage == MenuStage.Off)
       {
         // write the settings to the save file
         string items = JsonUtility.ToJson(settings, true);
