@@ -193,6 +193,7 @@ public static class Scenes
 		Obj("Credits Panel", end.transform, typeof(Image));
 
 		GameObject music = Obj("Background Audio", null, typeof(AudioSource)), second = Obj("Second Source", null, typeof(AudioSource));
+		Obj("Cursor", null, typeof(CursorVisibility));
 
 		// The menu: MenuControl first, SettingsLoader last so the pages' Starts run before it.
 		GameObject menu = Obj("Menu Container", null, typeof(AudioSource), typeof(Canvas), typeof(MenuControl), typeof(Menu), typeof(Prompt),
@@ -207,6 +208,9 @@ public static class Scenes
 			UI(c);
 		UI(menu.Get<GraphicsSettings>(), "resolutionValuePanels:2", "resolutionValueTexts:2", "resolutionArrows:2", "bgQualityValuePanels:3",
 			"bgQualityArrows:2", "aaValuePanels:4", "aaArrows:2", "vsyncValuePanels:2", "vsyncArrows:2", "shadowsValuePanels:4", "shadowsArrows:2");
+		Slider fov = menu.transform.FindChild("fovSlider").gameObject.Get<Slider>();
+		fov.minValue = 35;
+		fov.maxValue = 90;
 		Set(mc, "allImages", menu.GetComponentsInChildren<Image>());
 
 		if (testing)

@@ -34,10 +34,11 @@ namespace UnityEngine
 		{
 			if (held ? buttons.Add(button) : buttons.Remove(button)) (held ? buttonsDown : buttonsUp).Add(button);
 		}
-		public static void SetMousePosition(Vector3 p) => mousePosition = p;
+		// "Mouse X"/"Mouse Y" give the pointer's movement in the frame it moves.
+		public static void SetMousePosition(Vector3 p) { axes["Mouse X"] = p.x - mousePosition.x; axes["Mouse Y"] = p.y - mousePosition.y; mousePosition = p; }
 		public static void SetAxis(string name, float value) => axes[name] = value;
 
-		internal static void EndFrame() { keysDown.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); }
+		internal static void EndFrame() { keysDown.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); axes.Remove("Mouse X"); axes.Remove("Mouse Y"); }
 		internal static void Reset() { EndFrame(); keys.Clear(); buttons.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
 	}
 }
