@@ -60,6 +60,33 @@ public class BuildModeController_Builder : MonoBehaviour
 	[SerializeField]
 	private InputField doorIndexText;
 
+	private void Start()
+	{
+		CameraController_Builder.Instance.RegisterCameraDirectionChanged(ShowDirection);
+		CameraController_Builder.Instance.TriggerTileCheckWithCameraCB();
+	}
+
+	// Shows each tile as the builder camera's direction has it (All as North: All writes all four alike), a button's child as
+	// the button makes it. TempType follows, as the cursor preview restores tiles from it.
+	private void ShowDirection(CameraDirection dir)
+	{
+		Level level = LevelController.Instance.Level;
+		int d = Math.Max(0, (int)dir - 1);
+		for (int x = 0; x < level.Width; x++)
+		{
+			for (int z = 0; z < level.Depth; z++)
+			{
+				Tile t = level.GetTileAt(x, z);
+				TileType type = t.ParentButton != null ? t.ParentButtonType : t.GetDirectionType(d);
+				if (type == TileType.Empty && t.TempType == TileType.Empty)
+					continue;
+				t.TempType = type;
+				t.TempHeight = t.ParentButton != null ? t.ParentButtonY : t.GetDirectionY(d);
+				t.ChangeTileTypeOrHeight(t.TempType, t.TempHeight);
+			}
+		}
+	}
+
 	/// <summary>
 	/// Keys ` and 1 to 4 pick heights 0 to 4 directly, the same range that Raise/LowerTileHeight
 	/// allow.

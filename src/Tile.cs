@@ -90,12 +90,12 @@ public class Tile
 		}
 	}
 
-	TileType GetDirectionType(int d)
+	public TileType GetDirectionType(int d)
 	{
 		return directionTypes == null ? TileType.Empty : directionTypes[d];
 	}
 
-	int GetDirectionY(int d)
+	public int GetDirectionY(int d)
 	{
 		return directionY == null ? 0 : directionY[d];
 	}
