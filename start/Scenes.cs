@@ -105,11 +105,11 @@ public static class Scenes
 		Set(s, "prompt", prompt);
 	}
 
-	// "Level 0", or "Level Testing" which also holds what the start screen would have kept.
+	// "Level 0", or "Level Testing" which also holds what the start screen would have kept (as does "Level 0" when the start screen kept nothing).
 	static void Play(bool testing)
 	{
 		Handlers.Clear();
-		GameObject[] k = testing ? Kept(true) : null;
+		GameObject[] k = testing || GameObject.Find("Tile Pool") == null ? Kept(true) : null;
 		Transform rt = Obj("Rotations", null).transform;
 		// Facing by Direction N, E, S, W; then the camera's two poses: behind the cube, and above it.
 		Transform[] r = Enumerable.Range(0, 6).Select(i => Obj("Rotation " + i, rt).transform).ToArray();

@@ -9,10 +9,10 @@ namespace UnityEngine
 		Material mat;
 		public bool enabled { get; set; } = true;
 		public Material sharedMaterial { get => mat; set => mat = value; }
-		// Reading material gives this renderer its own copy of a shared one.
+		// Reading material gives this renderer its own copy of a shared one, or a new one if it has none.
 		public Material material
 		{
-			get { if (mat != null && mat.owner != this) mat = new Material(mat) { owner = this }; return mat; }
+			get { if (mat == null) mat = new Material { owner = this }; else if (mat.owner != this) mat = new Material(mat) { owner = this }; return mat; }
 			set => mat = value;
 		}
 	}
