@@ -1,0 +1,141 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Coloured cubes in "Level 0", zone 0, near the white cube's start (199,15).
+public class ColouredCubeTests
+{
+	// A returning player's game with these colours collected; each arrow then places the first offered colour there.
+	static void Game(string[] colours, params string[] arrows)
+	{
+		Driver.Boot("Start");
+		foreach (string c in colours) Prefs.SetInt(c + "_Cube", 1);
+		Play.Keys("wait 120", "Return", "wait 300");
+		foreach (string a in arrows) Play.Keys("X", "wait 30", a, "wait 60");
+	}
+
+	// White (199,15), Yellow (200,15), Blue (199,16), Pink (199,14).
+	static void FourCubes()
+	{
+		Game(new[] { "Blue", "Yellow", "Pink" }, "RightArrow", "UpArrow");
+		Play.Keys("X", "wait 30", "S", "S", "wait 30", "DownArrow", "wait 60");
+	}
+
+	static Cube Of(CubeType t) => CubeController.Instance.Cubes.Single(c => c.CubeType == t);
+
+	static void At(Cube c, int x, int z, float y = .5f)
+	{
+		Assert.Same(Play.Tile(x, z), c.CurrTile);
+		Assert.Equal(y, c.Y);
+	}
+
+	[Fact]
+	public void WalkingOntoACubePickupCollectsIt()
+	{
+		Game(new string[0]);
+		Assert.NotNull(GameObject.Find("Cube_201_0_15"));
+		Play.Keys("RightArrow", "wait 30", "RightArrow", "wait 60");
+		Assert.Null(GameObject.Find("Cube_201_0_15"));
+		Assert.Null(Play.Tile(201, 15).InstalledObject);
+		Assert.Equal(1, Prefs.GetInt("Blue_Cube"));
+		Assert.Equal(0, Prefs.GetInt("Yellow_Cube"));
+	}
+
+	[Fact]
+	public void XOffersTheCollectedColoursSTurnsThemAnArrowPlacesOneXTakesThemBack()
+	{
+		Game(new[] { "Blue", "Yellow" });
+		Play.Keys("X", "wait 30");
+		Assert.Equal(new Vector3(199, .5f, 16), GameObject.Find("Blue").transform.position);
+		Assert.Equal(new Vector3(200, .5f, 15), GameObject.Find("Yellow").transform.position);
+		Play.Keys("X", "wait 30");
+		Assert.Null(GameObject.Find("Blue"));
+		Assert.False(CubeActivation.Instance.CubesOut);
+		Play.Keys("X", "wait 30", "S", "wait 30", "RightArrow", "wait 60");
+		Assert.Equal(2, CubeController.Instance.Cubes.Count);
+		At(Of(CubeType.Blue), 200, 15);
+		Assert.Null(GameObject.Find("Yellow"));
+		Play.Keys("X", "wait 30");
+		Assert.Null(GameObject.Find("Blue"));
+		Assert.Equal(new Vector3(199, .5f, 16), GameObject.Find("Yellow").transform.position);
+	}
+
+	[Fact]
+	public void ACubePlacedOnAHiddenTileItCannotStandOnDropsAway()
+	{
+		Game(new[] { "Yellow" });
+		Play.Keys("UpArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20", "DownArrow", "wait 30");
+		Play.Keys("X", "wait 30", "S", "wait 30", "RightArrow", "wait 120");
+		Assert.Single(CubeController.Instance.Cubes);
+		Assert.Empty(Play.Tile(203, 15).InstalledCubes);
+		Play.Keys("X", "wait 30");
+		Assert.NotNull(GameObject.Find("Yellow"));
+	}
+
+	[Fact]
+	public void SpacePassesControlToTheNextCubeAndBackRound()
+	{
+		Game(new[] { "Blue", "Yellow" }, "RightArrow", "UpArrow");
+		Play.Keys("Space", "wait 20");
+		Assert.Equal(CubeType.Yellow, Play.Cube.CubeType);
+		Play.Keys("Space", "wait 20", "UpArrow", "wait 30");
+		At(Of(CubeType.Blue), 199, 17);
+		Play.Keys("Space", "wait 20");
+		Assert.Equal(CubeType.White, Play.Cube.CubeType);
+	}
+
+	[Fact]
+	public void AYellowCubeSwapsPlacesAndBorrowsTheColourUntilTheCountdownEnds()
+	{
+		FourCubes();
+		Play.Keys("Space", "wait 20", "X", "wait 5", "X", "wait 20", "Return", "wait 60");
+		At(Play.Cube, 200, 15);
+		Play.Keys("X", "wait 5", "S", "wait 5", "Return", "wait 60");
+		At(Play.Cube, 199, 14);
+		Assert.Equal(CubeType.Pink, Play.Cube.CubeType);
+		Assert.Equal(2, CubeController.Instance.Cubes.Count(c => c.CubeType == CubeType.Pink));
+		At(Of(CubeType.Blue), 199, 16);
+		Play.Keys("wait 900");
+		Assert.Equal(CubeType.Yellow, Play.Cube.CubeType);
+		At(Of(CubeType.Pink), 200, 15);
+	}
+
+	[Fact]
+	public void APinkCubeTeleportsOnTopOfTheChosenCube()
+	{
+		FourCubes();
+		Play.Keys("Space", "wait 20", "Space", "wait 20", "Space", "wait 20", "X", "wait 5", "S", "wait 5", "Return", "wait 60");
+		At(Of(CubeType.Pink), 200, 15, 1.5f);
+		At(Of(CubeType.Yellow), 200, 15);
+	}
+
+	[Fact]
+	public void AGreenCubeLaysPathOverHiddenTilesRefundsOneOnStepBackAndClearsItOnOtherMoves()
+	{
+		Game(new[] { "Green" });
+		Play.Keys("UpArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20");
+		Play.Keys("X", "wait 30", "S", "S", "wait 30", "DownArrow", "wait 60", "Space", "wait 20");
+		Play.Keys("RightArrow", "wait 30", "RightArrow", "wait 30");
+		At(Play.Cube, 204, 15);
+		Assert.Equal(TileType.Normal, Play.Tile(203, 15).VisibleType);
+		Assert.Equal(3, CubeController.Instance.GreenPathCount);
+		Play.Keys("LeftArrow", "wait 30");
+		Assert.Equal(4, CubeController.Instance.GreenPathCount);
+		Assert.Equal(TileType.Hidden, Play.Tile(204, 15).VisibleType);
+		Play.Keys("RightArrow", "wait 30", "RightArrow", "wait 30", "RightArrow", "wait 30");
+		At(Play.Cube, 206, 15);
+		Assert.Equal(5, CubeController.Instance.GreenPathCount);
+		Assert.Equal(TileType.Hidden, Play.Tile(203, 15).VisibleType);
+	}
+
+	[Fact]
+	public void FKillsEveryCubeButTheWhiteOneAndGivesControlToWhite()
+	{
+		FourCubes();
+		Play.Keys("Space", "wait 20", "F", "wait 60");
+		Assert.Equal(CubeType.White, Assert.Single(CubeController.Instance.Cubes).CubeType);
+		Assert.Same(Play.Cube, CubeController.Instance.Cubes[0]);
+		Play.Keys("X", "wait 30");
+		Assert.NotNull(GameObject.Find("Pink"));
+	}
+}
