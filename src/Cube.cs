@@ -346,7 +346,7 @@ public class Cube : IXmlSerializable {
 		if(CubeType == CubeType.Green){
 			// For a green cube, validation has side effects: the hole or hidden tile becomes a
 			// normal tile at the current cube's height, and it is counted against the green path.
-			if(tile.VisibleType == TileType.Hole || tile.TileDirectionTypes[(int)CameraController.Instance.CamDirection] == TileType.Hidden){
+			if(tile.VisibleType == TileType.Empty || tile.TileDirectionTypes[(int)CameraController.Instance.CamDirection] == TileType.Hidden){
 				tile.ChangeTileTypeOrHeight(TileType.Normal, CubeController.Instance.CurrentCube.CurrTile.VisibleY);
 				CubeController.Instance.GreenPathCount--;
 				CubeController.Instance.GreenPathTiles.Add(tile);
@@ -357,7 +357,7 @@ public class Cube : IXmlSerializable {
 
 		// White cubes may enter holes and blue cubes may enter hidden tiles. Other cubes are
 		// rejected, and a fake cube drop is shown.
-		if(tile.VisibleType == TileType.Hole && CubeType != CubeType.White){
+		if(tile.VisibleType == TileType.Empty && CubeType != CubeType.White){
 			CubeVisualsController.Instance.DropFakeCubeOnSpawn(CubeType);
 			return false;
 		}

@@ -407,7 +407,7 @@ public class InputController : MonoBehaviour {
 
     /// <summary>
     /// Returns false when the caller must stop: either neighbours block the move, or a path tile
-    /// was laid here and the move was set up. A Hole or Hidden tile becomes path while the budget
+    /// was laid here and the move was set up. An Empty or Hidden tile becomes path while the budget
     /// is above 0. The tile takes the cube's zone and its tile's height. Stepping onto a path tile
     /// refunds one and drops the newest path tile from the list. Any other valid, survivable tile
     /// clears the whole path.
@@ -420,7 +420,7 @@ public class InputController : MonoBehaviour {
             currentCube.Moving = false;
             return false;
         }
-        if(destTile.VisibleType == TileType.Hole || destTile.VisibleType == TileType.Hidden)
+        if(destTile.VisibleType == TileType.Empty || destTile.VisibleType == TileType.Hidden)
         {
             if(CubeController.Instance.GreenPathCount > 0)
             {

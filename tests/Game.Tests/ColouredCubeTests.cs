@@ -60,14 +60,21 @@ public class ColouredCubeTests
 		Assert.Equal(new Vector3(199, .5f, 16), GameObject.Find("Yellow").transform.position);
 	}
 
-	[Fact]
-	public void ACubePlacedOnAHiddenTileItCannotStandOnDropsAway()
+	// The white cube goes to (202,16): (203,16) east of it is a hole (Empty), (203,15) south-east is Hidden.
+	static void ToTheEdge(string colour)
 	{
-		Game(new[] { "Yellow" });
-		Play.Keys("UpArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20", "DownArrow", "wait 30");
+		Game(new[] { colour });
+		Play.Keys("UpArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20");
+	}
+
+	[Fact]
+	public void ACubePlacedOnAHoleOrAHiddenTileItCannotStandOnDropsAway()
+	{
+		ToTheEdge("Yellow");
 		Play.Keys("X", "wait 30", "S", "wait 30", "RightArrow", "wait 120");
 		Assert.Single(CubeController.Instance.Cubes);
-		Assert.Empty(Play.Tile(203, 15).InstalledCubes);
+		Play.Keys("DownArrow", "wait 30", "X", "wait 30", "S", "wait 30", "RightArrow", "wait 120");
+		Assert.Single(CubeController.Instance.Cubes);
 		Play.Keys("X", "wait 30");
 		Assert.NotNull(GameObject.Find("Yellow"));
 	}
@@ -110,22 +117,26 @@ public class ColouredCubeTests
 	}
 
 	[Fact]
-	public void AGreenCubeLaysPathOverHiddenTilesRefundsOneOnStepBackAndClearsItOnOtherMoves()
+	public void AGreenCubeLaysUpToFivePathTilesOverHolesRefundsOneOnAStepBackAndOtherMovesClearIt()
 	{
-		Game(new[] { "Green" });
-		Play.Keys("UpArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20", "RightArrow", "wait 20");
-		Play.Keys("X", "wait 30", "S", "S", "wait 30", "DownArrow", "wait 60", "Space", "wait 20");
-		Play.Keys("RightArrow", "wait 30", "RightArrow", "wait 30");
-		At(Play.Cube, 204, 15);
-		Assert.Equal(TileType.Normal, Play.Tile(203, 15).VisibleType);
-		Assert.Equal(3, CubeController.Instance.GreenPathCount);
+		ToTheEdge("Green");
+		Play.Keys("X", "wait 30", "S", "wait 30", "RightArrow", "wait 60", "Space", "wait 20");
+		At(Play.Cube, 203, 16);
+		Assert.Equal(TileType.Normal, Play.Tile(203, 16).VisibleType);
+		Play.Keys("UpArrow", "wait 30", "RightArrow", "wait 30");
+		At(Play.Cube, 204, 17);
+		Assert.Equal(2, CubeController.Instance.GreenPathCount);
 		Play.Keys("LeftArrow", "wait 30");
-		Assert.Equal(4, CubeController.Instance.GreenPathCount);
-		Assert.Equal(TileType.Hidden, Play.Tile(204, 15).VisibleType);
-		Play.Keys("RightArrow", "wait 30", "RightArrow", "wait 30", "RightArrow", "wait 30");
-		At(Play.Cube, 206, 15);
+		Assert.Equal(3, CubeController.Instance.GreenPathCount);
+		Assert.Equal(TileType.Empty, Play.Tile(204, 17).VisibleType);
+		Play.Keys("LeftArrow", "wait 30");
+		At(Play.Cube, 202, 17);
 		Assert.Equal(5, CubeController.Instance.GreenPathCount);
-		Assert.Equal(TileType.Hidden, Play.Tile(203, 15).VisibleType);
+		Assert.Equal(TileType.Empty, Play.Tile(203, 17).VisibleType);
+		Play.Keys("RightArrow", "wait 30", "RightArrow", "wait 30", "RightArrow", "wait 30", "RightArrow", "wait 30", "RightArrow", "wait 30");
+		At(Play.Cube, 207, 17);
+		Play.Keys("RightArrow", "wait 180");
+		Assert.Single(CubeController.Instance.Cubes);
 	}
 
 	[Fact]
