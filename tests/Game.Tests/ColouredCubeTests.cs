@@ -5,7 +5,7 @@ using Xunit;
 // Coloured cubes in "Level 0", zone 0, near the white cube's start (199,15).
 public class ColouredCubeTests
 {
-	// A returning player's game with these colours collected; each arrow then places the first offered colour there.
+	// A returning player's game with these colours collected; then per arrow: X, and the arrow places the colour offered on that side.
 	static void Game(string[] colours, params string[] arrows)
 	{
 		Driver.Boot("Start");
