@@ -108,13 +108,13 @@ public class MovementTests
 	{
 		Go("LeftArrow", "LeftArrow", "LeftArrow", "LeftArrow");
 		At(195, 15, 2.5f);
-		Go("RightArrow", "RightArrow", "RightArrow", "RightArrow", "UpArrow", "UpArrow", "RightArrow", "RightArrow", "RightArrow");
-		At(202, 17, 0.5f);
+		Go("RightArrow", "RightArrow", "RightArrow", "RightArrow", "DownArrow", "DownArrow", "DownArrow", "RightArrow", "RightArrow", "RightArrow");
+		At(202, 12, 0.5f);
 		// The Yellow elevator refuses the white cube: it shakes back and can move on.
 		Go("RightArrow");
-		At(202, 17, 0.5f);
+		At(202, 12, 0.5f);
 		Go("LeftArrow");
-		At(201, 17, 0.5f);
+		At(201, 12, 0.5f);
 	}
 
 	[Fact]
