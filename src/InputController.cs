@@ -57,6 +57,7 @@ public class InputController : MonoBehaviour {
         CheckReturnForSwapCommit();
         CheckQForCameraView();
         CheckFForCubeDeath();
+        CheckHForHints();
         if (Input.GetKeyDown(KeyCode.R))
         {
             CubeReturn.Instance.ReturnCube(currentCube, ZoneController.Instance.returnTilePositions[currentCube.ZoneIndex],false);

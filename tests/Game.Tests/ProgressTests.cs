@@ -1,0 +1,96 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ProgressTests
+{
+	static void Go(string key, int n = 1)
+	{
+		for (int i = 0; i < n; i++) Play.Keys(key, "wait 40");
+	}
+
+	static string Prompt(string owner) => GameObject.Find(owner).transform.FindChild("promptText").GetComponent<Text>().text;
+
+	// The story line over the cube: every piece's text joined.
+	static string Story() => string.Concat(GameObject.Find("canvas(Clone)").GetComponentsInChildren<Text>().Select(t => t.text));
+
+	// A new game's tutorial route in zone 0 (facing East after A) to zone 1's button with the Green cube.
+	static void ToZone1()
+	{
+		Play.NewGame();
+		Assert.Equal("Use the arrow keys to reach the marker.", Prompt("Tutorial"));
+		Go("UpArrow", 8);
+		Assert.Same(Play.Tile(199, 22), Play.Cube.CurrTile);
+		Assert.Equal("Press A or D to turn the view.", Prompt("Tutorial"));
+		Go("A");
+		Go("UpArrow", 9);
+		Go("LeftArrow", 9);
+		Assert.Equal("You pressed a button. Follow the path north. Enter closes this.", Prompt("Tutorial"));
+		Go("LeftArrow", 16);
+		Assert.Equal("You found a cube. Press X to call your cubes out.", Prompt("Tutorial"));
+		Go("X");
+		Go("S");
+		Assert.Equal("Press an arrow key to place a cube there.", Prompt("Tutorial"));
+		Go("S", 3);
+		Go("LeftArrow");
+		Go("Space");
+		Assert.Equal(CubeType.Green, Play.Cube.CubeType);
+		Go("LeftArrow");
+		Go("DownArrow", 6);
+		Assert.Equal(1, Prefs.GetInt("Current_Zone"));
+	}
+
+	[Fact]
+	public void TheTutorialPromptsAndStepsLeadThroughZone0IntoZone1()
+	{
+		ToZone1();
+		Assert.Equal("You reached a new zone. Enter closes this.", Prompt("Tutorial"));
+		Go("R");
+		Assert.Same(Play.Tile(202, 49), Play.Cube.CurrTile);
+		Go("LeftArrow", 8);
+		Assert.Equal("Carry the green relic to its cage. Enter closes this.", Prompt("Tutorial"));
+		Go("LeftArrow", 18);
+		Go("R", 2);
+		Assert.Same(Play.Tile(202, 57), Play.Cube.CurrTile);
+	}
+
+	[Fact]
+	public void TheGreenRelicFollowsIntoItsCageAndTheWhiteCubeGoesToZone2()
+	{
+		ToZone1();
+		Go("LeftArrow", 13);
+		Go("UpArrow");
+		Assert.Contains("green", Story());
+		Go("DownArrow");
+		Go("LeftArrow", 14);
+		Assert.Equal(1, Prefs.GetInt("Relic_1_Green"));
+		Play.Keys("wait 300");
+		Assert.Single(CubeController.Instance.Cubes);
+		Assert.Same(Play.Tile(202, 79), Play.Cube.CurrTile);
+		Assert.Equal(2, Prefs.GetInt("Current_Zone"));
+	}
+
+	[Fact]
+	public void SpaceShowsTheZoneStoryOverTheCubePieceByPiece()
+	{
+		Play.NewGame();
+		Play.Keys("Space", "wait 60");
+		Transform canvas = GameObject.Find("canvas(Clone)").transform;
+		Assert.Equal(new Vector3(199, 5.5f, 15), canvas.position);
+		Assert.Equal(5, canvas.childCount);
+		Assert.Contains(">road<", Story());
+	}
+
+	[Fact]
+	public void HShowsTheZoneHintAndReturnClosesIt()
+	{
+		Play.NewGame();
+		Transform panel = GameObject.Find("Hints").transform.FindChild("promptPanel");
+		Play.Keys("H", "wait 60");
+		Assert.Equal("Turn the view with A and D; some paths show from one side only.", Prompt("Hints"));
+		Assert.True(panel.localPosition.x > -50);
+		Play.Keys("Return", "wait 60");
+		Assert.True(panel.localPosition.x < -750);
+	}
+}
