@@ -93,4 +93,29 @@ public class ProgressTests
 		Play.Keys("Return", "wait 60");
 		Assert.True(panel.localPosition.x < -750);
 	}
+
+	[Fact]
+	public void CompletingZone100GathersTheRelicsRollsTheCreditsAndEscapeResetsProgress()
+	{
+		Driver.Boot("Start");
+		Prefs.SetInt("Current_Zone", 100);
+		Prefs.SetInt("Relic_1_Green", 1);
+		Play.Keys("wait 120", "Return", "wait 300");
+		Assert.Same(Play.Tile(202, 696), Play.Cube.CurrTile);
+		Go("UpArrow", 39);
+		// Onto each White relic, then beside its corner cage.
+		Go("LeftArrow", 2); Go("UpArrow"); Go("LeftArrow");
+		Go("UpArrow", 4); Go("RightArrow"); Go("UpArrow");
+		Go("RightArrow", 4); Go("DownArrow"); Go("RightArrow");
+		Go("DownArrow", 4); Go("LeftArrow"); Go("DownArrow");
+		Assert.True(EndController.Instance.end);
+		Play.Keys("wait 600");
+		Assert.Equal(new Vector3(202, 0.5f, 738), CubeVisualsController.Instance.cubeMap[Play.Cube].transform.position);
+		Assert.True(GameObject.Find("End Cube 0").activeSelf);
+		Play.Keys("wait 8000");
+		Assert.True(GameObject.Find("Credits Panel").transform.position.y > 0);
+		Play.Keys("Escape", "wait 10");
+		Assert.Equal("Start", Play.Scene);
+		Assert.Equal(0, Prefs.GetInt("Relic_1_Green"));
+	}
 }
