@@ -410,7 +410,6 @@ class StatsAndAchievements : MonoBehaviour
 		
         m_nTotalDeaths += 1; // achievement: die 27 times stat: count
 		m_nCurrentLevelRelicsCollected = 0; // for no death achievement
-		m_nTotalTilesTraveled += m_nTilesTraveled; // stat: total tiles traveled add new distance
 		m_nTilesTraveled = 0; // stat: tiles traveled this game
 		m_bStoreStats = true;
 	}

@@ -38,7 +38,7 @@ public static class Driver
 	}
 
 	// Return, hold UpArrow 30, hold mouse 0 (until release mouse 0), wait 120, mouse 400 300, click 0, scroll 1,
-	// press Save Button, select Type Dropdown 2, type Door Index Field 3.
+	// press Save Button, select Type Dropdown 2, type Door Index Field 3, overlay on (the Steam overlay; off closes it).
 	public static void Run(string line)
 	{
 		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -55,6 +55,7 @@ public static class Driver
 				if (w.Length <= n) { Step(1); break; }
 				Step(int.Parse(w[n])); Hold(w, false); Step(1); break;
 			case "release": Hold(w, false); Step(1); break;
+			case "overlay": Steamworks.SteamAPI.SetOverlayActive(w[1] == "on"); Step(1); break;
 			case "scroll": Input.SetAxis("Mouse ScrollWheel", F(w[1])); Step(1); Input.SetAxis("Mouse ScrollWheel", 0); break;
 			case "press": Ui(string.Join(" ", w, 1, w.Length - 1), null, null); break;
 			case "select": Ui(name, go => go.GetComponent<Dropdown>().value = int.Parse(last), last); break;

@@ -81,7 +81,7 @@ public static class Scenes
 	// What the start screen keeps for the game.
 	static GameObject[] Kept(bool fill)
 	{
-		Obj("Controller", null, typeof(SteamManager), typeof(StatsAndAchievements), typeof(PersoClient));
+		Obj("Controller", null, typeof(SteamManager), typeof(SteamControl), typeof(StatsAndAchievements), typeof(PersoClient));
 		return new[] { Obj("Audio Controller", null, typeof(AudioController)) }.Concat(Pool(fill)).ToArray();
 	}
 

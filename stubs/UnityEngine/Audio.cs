@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		// A placeholder has no samples; the start or a test may give it a length.
+		// A blank placeholder has no samples; Resources gives it a nominal length.
 		public float length { get; set; }
 	}
 
@@ -18,6 +18,8 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public void Play() => isPlaying = true;
 		public void Stop() => isPlaying = false;
-		public void PlayOneShot(AudioClip clip) { }
+		// The last one-shot, so the start and tests can see what was played.
+		public AudioClip oneShot { get; private set; }
+		public void PlayOneShot(AudioClip clip) => oneShot = clip;
 	}
 }

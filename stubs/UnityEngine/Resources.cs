@@ -74,7 +74,7 @@ namespace UnityEngine
 			Object o = kind == typeof(TextAsset) ? new TextAsset { text = File.ReadAllText(file) }
 				: kind == typeof(GameObject) ? Prefab(file, name)
 				: kind == typeof(Material) ? new Material()
-				: kind == typeof(AudioClip) ? new AudioClip()
+				: kind == typeof(AudioClip) ? new AudioClip { length = 30 } // a blank clip plays as 30 s of silence
 				: kind == typeof(Sprite) ? new Sprite()
 				: kind == typeof(Texture2D) ? new Texture2D(1, 1)
 				: new Mesh();
