@@ -62,8 +62,9 @@ public class CubeVisualsController : MonoBehaviour
         {
             // Outside the Builder Scene a white start cube must exist, because the camera parent
             // goes to its tile. The camera then sits 26 up and 8 back, pitched 73 degrees.
-            // The white cube goes to the saved zone's return tile, where the orb and respawn start.
-            CubeReturn.Instance.ReturnCube(StartObject, ZoneController.Instance.returnTilePositions[Prefs.GetInt("Current_Zone")], false);
+            // A saved game resumes on its zone's return tile, where the orb and respawn start; a new one where the level puts the cube.
+            if (Prefs.GetInt("Current_Zone") != 0)
+                CubeReturn.Instance.ReturnCube(StartObject, ZoneController.Instance.returnTilePositions[Prefs.GetInt("Current_Zone")], false);
             GameObject.Find("Camera Parent").transform.position = new Vector3(StartObject.CurrTile.X, StartObject.CurrTile.VisibleY, StartObject.CurrTile.Z);
             Camera.main.transform.localPosition = new Vector3(0f, 26f, -8f);
             Camera.main.transform.localEulerAngles = new Vector3(73f, 0f, 0f);

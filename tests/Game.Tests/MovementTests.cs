@@ -1,13 +1,14 @@
 using UnityEngine;
 using Xunit;
 
-// Zone 0 of "Level 0" with a saved zone past 8, so the tutorial locks no key.
+// Zone 9 of "Level 0", saved as the current zone: past 8 the tutorial locks no key. Its mechanics are those of zone 0.
 public class MovementTests
 {
 	public MovementTests()
 	{
 		Driver.Boot("Start");
 		Prefs.SetInt("Current_Zone", 9);
+		Prefs.SetInt("Blue_Cube", 1);
 		Play.Keys("wait 120", "Return", "wait 300");
 	}
 
@@ -34,23 +35,23 @@ public class MovementTests
 	public void ArrowsMoveTheCubeOneTileInTheCameraDirections()
 	{
 		Go("UpArrow", "RightArrow");
-		At(200, 16, 0.5f);
+		At(203, 275, 0.5f);
 		Go("DownArrow", "LeftArrow");
-		At(199, 15, 0.5f);
+		At(202, 274, 0.5f);
 		// Facing East, Up is x+1 and Right is z-1.
 		Go("A", "UpArrow", "RightArrow");
-		At(200, 14, 0.5f);
+		At(203, 273, 0.5f);
 	}
 
 	[Fact]
 	public void TurningTheCameraGivesTilesInRangeThatDirectionsTypeAndHeight()
 	{
 		Go("A");
-		Shows(202, 19, TileType.Normal, 1);
+		Shows(205, 278, TileType.Normal, 1);
 		Go("A");
-		Shows(202, 19, TileType.Normal, 2);
+		Shows(205, 278, TileType.Normal, 2);
 		Go("D", "D", "D");
-		Shows(202, 19, TileType.Empty);
+		Shows(205, 278, TileType.Empty);
 	}
 
 	[Fact]
@@ -68,8 +69,8 @@ public class MovementTests
 	{
 		Go("UpArrow", "UpArrow", "UpArrow");
 		Play.Keys("wait 60");
-		Assert.Equal(new Vector3(199, 0.5f, 18), GameObject.Find("Orb").transform.position);
-		Assert.True(Vector3.Distance(new Vector3(199, 0.5f, 18), CameraController.Instance.transform.position) < 0.1f);
+		Assert.Equal(new Vector3(202, 0.5f, 277), GameObject.Find("Orb").transform.position);
+		Assert.True(Vector3.Distance(new Vector3(202, 0.5f, 277), CameraController.Instance.transform.position) < 0.1f);
 	}
 
 	[Fact]
@@ -77,59 +78,59 @@ public class MovementTests
 	{
 		// R makes the cube's zone the saved one; the pulse only reaches the saved zone and the next.
 		Play.Keys("R", "wait 120", "E", "wait 60");
-		Shows(199, 22, TileType.Normal);
-		Shows(199, 6, TileType.Teleport);
+		Shows(202, 281, TileType.Normal);
+		Shows(202, 265, TileType.Teleport);
 		Play.Keys("wait 240");
-		Shows(199, 22, TileType.Empty);
-		Shows(199, 6, TileType.Empty);
+		Shows(202, 281, TileType.Empty);
+		Shows(202, 265, TileType.Empty);
 	}
 
 	[Fact]
 	public void ArrivalShowsTilesInRangeAndHidesTilesOutOfRange()
 	{
-		Shows(199, 11, TileType.Teleport);
-		Shows(199, 21, TileType.Empty);
+		Shows(202, 270, TileType.Teleport);
+		Shows(202, 280, TileType.Empty);
 		Go("UpArrow", "UpArrow");
-		Shows(199, 11, TileType.Empty);
-		Shows(199, 22, TileType.Normal);
+		Shows(202, 270, TileType.Empty);
+		Shows(202, 281, TileType.Normal);
 	}
 
 	[Fact]
 	public void TheCubeRidesATileWhoseHeightChanges()
 	{
 		Go("UpArrow", "UpArrow", "UpArrow", "RightArrow", "RightArrow", "RightArrow", "UpArrow");
-		At(202, 19, 0.5f);
+		At(205, 278, 0.5f);
 		Go("A");
-		At(202, 19, 1.5f);
+		At(205, 278, 1.5f);
 	}
 
 	[Fact]
 	public void ElevatorsLiftCubesTheirColourAllows()
 	{
 		Go("LeftArrow", "LeftArrow", "LeftArrow", "LeftArrow");
-		At(195, 15, 2.5f);
+		At(198, 274, 2.5f);
 		Go("RightArrow", "RightArrow", "RightArrow", "RightArrow", "DownArrow", "DownArrow", "DownArrow", "RightArrow", "RightArrow", "RightArrow");
-		At(202, 12, 0.5f);
+		At(205, 271, 0.5f);
 		// The Yellow elevator refuses the white cube: it shakes back and can move on.
 		Go("RightArrow");
-		At(202, 12, 0.5f);
+		At(205, 271, 0.5f);
 		Go("LeftArrow");
-		At(201, 12, 0.5f);
+		At(204, 271, 0.5f);
 	}
 
 	[Fact]
 	public void AButtonShowsItsChildTilesUntilItIsReleased()
 	{
 		Go("UpArrow", "UpArrow", "LeftArrow", "LeftArrow", "LeftArrow");
-		Assert.True(Play.Tile(196, 17).ButtonActive);
-		Shows(195, 17, TileType.Normal);
+		Assert.True(Play.Tile(199, 276).ButtonActive);
+		Shows(198, 276, TileType.Normal);
 		Go("LeftArrow", "LeftArrow", "LeftArrow", "LeftArrow");
-		At(192, 17, 0.5f);
+		At(195, 276, 0.5f);
 		// Six tiles east the button leaves every range and is released.
 		Play.Keys("R", "wait 120");
 		Go("UpArrow", "UpArrow", "RightArrow", "RightArrow", "RightArrow", "LeftArrow", "LeftArrow", "LeftArrow");
-		Assert.False(Play.Tile(196, 17).ButtonActive);
-		Shows(195, 17, TileType.Empty);
+		Assert.False(Play.Tile(199, 276).ButtonActive);
+		Shows(198, 276, TileType.Empty);
 	}
 
 	[Fact]
@@ -137,7 +138,7 @@ public class MovementTests
 	{
 		Go("DownArrow", "DownArrow", "DownArrow", "DownArrow");
 		Play.Keys("wait 120");
-		At(199, 6, 0.5f);
+		At(202, 265, 0.5f);
 	}
 
 	[Fact]
@@ -145,8 +146,8 @@ public class MovementTests
 	{
 		Go("RightArrow", "RightArrow", "RightArrow", "RightArrow");
 		Play.Keys("wait 300");
-		At(199, 15, 0.5f);
-		// The Blue cube picked up on the way is placed to the right and walked off the edge.
+		At(202, 274, 0.5f);
+		// The Blue cube, collected before, is placed to the right and walked off the edge.
 		Go("X", "S", "RightArrow", "Space");
 		Assert.Equal(2, CubeController.Instance.Cubes.Count);
 		Assert.Equal(CubeType.Blue, Play.Cube.CubeType);
@@ -160,8 +161,8 @@ public class MovementTests
 	public void RReturnsTheCubeToItsZonesReturnTile()
 	{
 		Go("LeftArrow", "LeftArrow", "LeftArrow", "LeftArrow");
-		At(195, 15, 2.5f);
+		At(198, 274, 2.5f);
 		Play.Keys("R", "wait 120");
-		At(199, 15, 0.5f);
+		At(202, 274, 0.5f);
 	}
 }
