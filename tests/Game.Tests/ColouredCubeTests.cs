@@ -100,6 +100,7 @@ public class ColouredCubeTests
 		Play.Keys("X", "wait 5", "S", "wait 5", "Return", "wait 60");
 		At(Play.Cube, 199, 14);
 		Assert.Equal(CubeType.Pink, Play.Cube.CubeType);
+		Assert.Equal(1, Play.Stat("CubeSwaps"));
 		Assert.Equal(2, CubeController.Instance.Cubes.Count(c => c.CubeType == CubeType.Pink));
 		At(Of(CubeType.Blue), 199, 16);
 		Play.Keys("wait 900");

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -19,4 +21,8 @@ static class Play
 	public static string Scene => SceneManager.GetActiveScene().name;
 	public static Cube Cube => CubeController.Instance.CurrentCube;
 	public static Tile Tile(int x, int z) => LevelController.Instance.Level.GetTileAt(x, z);
+
+	// A stat as the Steam stand-in last stored it.
+	public static double Stat(string name) => JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "steam_stats.json")))
+		.RootElement.GetProperty("stats").GetProperty(name).GetDouble();
 }

@@ -69,6 +69,8 @@ public class ProgressTests
 		Assert.Single(CubeController.Instance.Cubes);
 		Assert.Same(Play.Tile(202, 79), Play.Cube.CurrTile);
 		Assert.Equal(2, Prefs.GetInt("Current_Zone"));
+		Assert.Equal(1, Play.Stat("RelicsCollected"));
+		Assert.Equal(1, Play.Stat("NumLevelsFinished"));
 	}
 
 	[Fact]
