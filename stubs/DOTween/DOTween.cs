@@ -7,11 +7,9 @@ namespace DG.Tweening
 {
 	public enum PathType { Linear, CatmullRom }
 
-	public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+	public enum PathMode { Full3D }
 
-	public abstract class Tween { }
-
-	public abstract class Tweener : Tween { }
+	public abstract class Tweener { }
 
 	// Runs apply(t), t from 0 to 1, once a frame over the duration of game time; stops if the target is destroyed.
 	sealed class FrameTween : Tweener

@@ -30,7 +30,6 @@ namespace UnityEngine
 			Cursor.visible = true;
 		}
 
-		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 		public static void Frame()
 		{
 			frame++;

@@ -1,11 +1,10 @@
-// Stand-in for the engine's UI event system: the current one, and whether the pointer is over the UI (set by the start).
+// Stand-in for the engine's UI event system: the current one; nothing is drawn, so the pointer is never over the UI.
 namespace UnityEngine.EventSystems
 {
 	public class EventSystem : MonoBehaviour
 	{
 		public static EventSystem current { get; set; }
-		public bool pointerOverGameObject;
-		public bool IsPointerOverGameObject() => pointerOverGameObject;
+		public bool IsPointerOverGameObject() => false;
 		void OnEnable() => current = this;
 		void OnDisable() { if (current == this) current = null; }
 	}

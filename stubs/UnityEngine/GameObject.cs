@@ -77,7 +77,7 @@ namespace UnityEngine
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject g in Engine.objects)
-				if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
+				if (g.name == name && g.activeInHierarchy) return g;
 			return null;
 		}
 	}

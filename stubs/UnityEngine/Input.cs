@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None, A, C, D, E, F, H, Q, R, S, X, Alpha1, Alpha2, Alpha3, Alpha4, BackQuote,
+		A, C, D, E, F, H, Q, R, S, X, Alpha1, Alpha2, Alpha3, Alpha4, BackQuote,
 		UpArrow, DownArrow, RightArrow, LeftArrow, LeftShift, Escape, Return, Space
 	}
 

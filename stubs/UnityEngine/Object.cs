@@ -29,7 +29,7 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			foreach (GameObject g in Engine.objects)
-				if (!g.destroyed && g.activeInHierarchy)
+				if (g.activeInHierarchy)
 					foreach (Component c in g.components)
 						if (c is T t) return t;
 			return null;

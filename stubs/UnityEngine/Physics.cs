@@ -20,9 +20,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public Vector3 normal { get; set; }
-		public Vector3 point { get; internal set; }
-		public float distance { get; internal set; }
-		public Transform transform => collider?.transform;
 	}
 
 	public class Collider : Component
@@ -45,13 +42,13 @@ namespace UnityEngine
 			bool found = false;
 			foreach (GameObject g in Engine.objects)
 			{
-				if (g.destroyed || (layerMask & (1 << g.layer)) == 0) continue;
+				if (!g.activeInHierarchy || (layerMask & (1 << g.layer)) == 0) continue;
 				foreach (Component c in g.components)
-					if (c is BoxCollider b && g.activeInHierarchy && Hit(ray, b.transform, out float d, out Vector3 n) && d <= maxDistance)
+					if (c is BoxCollider b && Hit(ray, b.transform, out float d, out Vector3 n) && d <= maxDistance)
 					{
 						maxDistance = d;
 						found = true;
-						hitInfo = new RaycastHit { collider = b, normal = n, distance = d, point = ray.origin + Vector3.Mul(ray.direction, d) };
+						hitInfo = new RaycastHit { collider = b, normal = n };
 					}
 			}
 			return found;

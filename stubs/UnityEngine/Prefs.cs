@@ -22,8 +22,8 @@ namespace UnityEngine
 			}
 		}
 
-		public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+		public static int GetInt(string key) => Data.TryGetValue(key, out object v) && v is int i ? i : 0;
+		public static string GetString(string key) => Data.TryGetValue(key, out object v) && v is string s ? s : "";
 		// Every change goes to the file at once, so progress survives a restart.
 		public static void SetInt(string key, int value) { Data[key] = value; Save(); }
 		public static void SetString(string key, string value) { Data[key] = value; Save(); }

@@ -3,12 +3,11 @@ namespace UnityEngine
 {
 	public enum ShadowQuality { Disable, HardOnly, All }
 
-	public enum ShadowResolution { Low, Medium, High, VeryHigh }
+	public enum ShadowResolution { Low, Medium, High }
 
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum ThreadPriority { Low }
 
-	[System.Flags]
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
+	public enum HideFlags { HideAndDontSave }
 
 	public static class QualitySettings
 	{

@@ -21,11 +21,9 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		Vector3[] positions = new Vector3[2];
 		public float startWidth { get; set; } = 1;
 		public float endWidth { get; set; } = 1;
-		public void SetPosition(int index, Vector3 position) => positions[index] = position;
-		public Vector3 GetPosition(int index) => positions[index];
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public sealed class MeshFilter : Component
@@ -42,17 +40,14 @@ namespace UnityEngine
 	{
 		internal Renderer owner;
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		HashSet<string> keywords = new HashSet<string>();
 		public Material() { }
 		public Material(Shader shader) { }
 		public Material(Material source)
 		{
 			name = source.name + " (Instance)";
 			colors = new Dictionary<string, Color>(source.colors);
-			keywords = new HashSet<string>(source.keywords);
 		}
-		public void EnableKeyword(string keyword) => keywords.Add(keyword);
-		public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
+		public void EnableKeyword(string keyword) { }
 		public Color GetColor(string name) { colors.TryGetValue(name, out Color c); return c; }
 		public void SetColor(string name, Color value) => colors[name] = value;
 	}
@@ -63,17 +58,13 @@ namespace UnityEngine
 		public float intensity { get; set; } = 1;
 	}
 
-	public class Texture : Object
-	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
+	public class Texture : Object { }
 
 	public sealed class Texture2D : Texture
 	{
-		Color[] pixels = new Color[0];
-		public Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
+		Color[] pixels;
+		public int width { get; }
+		public Texture2D(int width, int height) { this.width = width; pixels = new Color[width * height]; }
 		public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
 		public Color GetPixel(int x, int y) => pixels[y * width + x];
 		// Would upload the pixels to the graphics card; there is none.
@@ -144,7 +135,7 @@ namespace UnityEngine
 			float v = valueAt(0);
 			for (int i = 1; i < n; i++)
 				if (time > timeAt(i - 1))
-					v = Mathf.Lerp(valueAt(i - 1), valueAt(i), Mathf.Clamp((time - timeAt(i - 1)) / (timeAt(i) - timeAt(i - 1)), 0f, 1f));
+					v = Mathf.Lerp(valueAt(i - 1), valueAt(i), (time - timeAt(i - 1)) / (timeAt(i) - timeAt(i - 1)));
 			return v;
 		}
 	}

@@ -54,7 +54,6 @@ namespace UnityEngine.UI
 		public class OptionData
 		{
 			public string text { get; set; }
-			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
 		}
 	}
