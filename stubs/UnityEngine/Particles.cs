@@ -1,7 +1,7 @@
-// Stand-in for the engine's particle systems: the main module's values; nothing is drawn.
+// Stand-in for the engine's particle systems: play and stop state and the main module's values; nothing is drawn.
 namespace UnityEngine
 {
-	public enum ParticleSystemSimulationSpace { Local, World }
+	public enum ParticleSystemSimulationSpace { Local, World, Custom }
 
 	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
@@ -9,13 +9,15 @@ namespace UnityEngine
 	{
 		int maxParticles = 1000;
 		ParticleSystemSimulationSpace simulationSpace;
-		MinMaxGradient startColor;
+		MinMaxGradient startColor = new Color(1, 1, 1, 1);
 
+		public bool isPlaying { get; private set; }
 		public MainModule main => new MainModule(this);
 
-		public void Play() { }
-		public void Play(bool withChildren) { }
-		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { }
+		public void Play() => Play(true);
+		public void Play(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.isPlaying = true; }
+		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { foreach (ParticleSystem p in Systems(withChildren)) p.isPlaying = false; }
+		ParticleSystem[] Systems(bool withChildren) => withChildren ? gameObject.GetComponentsInChildren<ParticleSystem>() : new[] { this };
 
 		public struct MainModule
 		{
@@ -28,7 +30,9 @@ namespace UnityEngine
 
 		public struct MinMaxGradient
 		{
-			public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient();
+			public Color color;
+			public MinMaxGradient(Color color) { this.color = color; }
+			public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
 		}
 	}
 }

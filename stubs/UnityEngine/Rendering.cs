@@ -22,8 +22,10 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		public float startWidth { get; set; } = 1;
+		Vector3[] positions = new Vector3[2];
 		public float endWidth { get; set; } = 1;
-		public void SetPosition(int index, Vector3 position) { }
+		public void SetPosition(int index, Vector3 position) => positions[index] = position;
+		public Vector3 GetPosition(int index) => positions[index];
 	}
 
 	public sealed class MeshFilter : Component
@@ -40,14 +42,17 @@ namespace UnityEngine
 	{
 		internal Renderer owner;
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
+		HashSet<string> keywords = new HashSet<string>();
 		public Material() { }
 		public Material(Shader shader) { }
 		public Material(Material source)
 		{
 			name = source.name + " (Instance)";
 			colors = new Dictionary<string, Color>(source.colors);
+			keywords = new HashSet<string>(source.keywords);
 		}
-		public void EnableKeyword(string keyword) { }
+		public void EnableKeyword(string keyword) => keywords.Add(keyword);
+		public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 		public Color GetColor(string name) { colors.TryGetValue(name, out Color c); return c; }
 		public void SetColor(string name, Color value) => colors[name] = value;
 	}
