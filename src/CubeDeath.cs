@@ -42,6 +42,7 @@ public class CubeDeath : MonoBehaviour {
     /// </summary>
     public void KillAllSecondaryCubes(Cube cube) {
         List<Cube> cubes = CubeController.Instance.Cubes;
+        List<Cube> killed = new List<Cube>();
 
         if (cube == CubeController.Instance.CurrentCube) {
             if (cube.CubeType != CubeType.White) {
@@ -55,6 +56,7 @@ public class CubeDeath : MonoBehaviour {
                 // The Destroyed flag keeps a cube from being killed twice.
                 if (!cubes[i].Destroyed) {
                     cubes[i].Destroyed = true;
+                    killed.Add(cubes[i]);
 
                     StartCoroutine(ScaleDownCube(cubes[i]));
 
@@ -73,7 +75,7 @@ public class CubeDeath : MonoBehaviour {
             }
         }
 
-        TileDistanceController.Instance.OnAllCubesKilled(cubes);
+        TileDistanceController.Instance.OnAllCubesKilled(killed);
 
         // Any helpers still called out are pulled back in.
         if (CubeActivation.Instance.CubesOut == true) {

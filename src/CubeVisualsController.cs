@@ -53,8 +53,16 @@ public class CubeVisualsController : MonoBehaviour
         }
 
         // Cubes already in the list are replayed so that each gets a visual object.
+        // A saved game resumes on its zone's return tile, where the orb and respawn start; a new one where the level puts the cube.
         foreach (Cube c in CubeController.Instance.Cubes)
         {
+            if (c.CubeType == CubeType.White && Prefs.GetInt("Current_Zone") != 0 && SceneManager.GetActiveScene().name != "Builder Scene")
+            {
+                Vector3 resume = ZoneController.Instance.returnTilePositions[Prefs.GetInt("Current_Zone")];
+                c.CurrTile.UnAssignCube(c);
+                c.DestTile = c.CurrTile = level.GetTileAt((int)resume.x, (int)resume.z);
+                c.CurrTile.AssignCube(c);
+            }
             OnCubePlaced(c);
         }
 
@@ -62,9 +70,6 @@ public class CubeVisualsController : MonoBehaviour
         {
             // Outside the Builder Scene a white start cube must exist, because the camera parent
             // goes to its tile. The camera then sits 26 up and 8 back, pitched 73 degrees.
-            // A saved game resumes on its zone's return tile, where the orb and respawn start; a new one where the level puts the cube.
-            if (Prefs.GetInt("Current_Zone") != 0)
-                CubeReturn.Instance.ReturnCube(StartObject, ZoneController.Instance.returnTilePositions[Prefs.GetInt("Current_Zone")], false);
             GameObject.Find("Camera Parent").transform.position = new Vector3(StartObject.CurrTile.X, StartObject.CurrTile.VisibleY, StartObject.CurrTile.Z);
             Camera.main.transform.localPosition = new Vector3(0f, 26f, -8f);
             Camera.main.transform.localEulerAngles = new Vector3(73f, 0f, 0f);

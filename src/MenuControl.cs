@@ -175,7 +175,8 @@ using UnityEngine.UI;
 
   public void CallNavigation(bool slide)
   {
-    OnNavigation(slide);
+    if (OnNavigation != null)
+      OnNavigation(slide);
   }
 
   public void RegisterOnMenuStageChanged(System.Action<MenuStage> callback)

@@ -1,1 +1,1 @@
-public enum RelicType { Normal, Cage, Full, Cube, Sun, Particle }
+public enum RelicType { Sun, Normal, Cage, Full, Cube, Particle }

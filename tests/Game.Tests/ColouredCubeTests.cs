@@ -150,4 +150,16 @@ public class ColouredCubeTests
 		Play.Keys("X", "wait 30");
 		Assert.NotNull(GameObject.Find("Pink"));
 	}
+
+	// After F the white cube keeps its range: a second F, and a helper walked off it into the hole east of (202,16).
+	[Fact]
+	public void AfterFASecondFAndAHelperThatDiesLeaveTheWhiteCubeItsTiles()
+	{
+		Game(new[] { "Blue", "Yellow" }, "RightArrow", "UpArrow");
+		Assert.Equal("", Play.Errors("F", "wait 60", "F", "wait 60", "X", "wait 30", "RightArrow", "wait 60", "Space", "wait 20",
+			"RightArrow", "wait 30", "RightArrow", "wait 30", "UpArrow", "wait 30", "RightArrow", "wait 180"));
+		Assert.Same(Play.Cube, Assert.Single(CubeController.Instance.Cubes));
+		Assert.Equal(TileType.Normal, Play.Tile(200, 15).VisibleType);
+		Assert.Equal(TileType.Normal, Play.Tile(199, 16).VisibleType);
+	}
 }

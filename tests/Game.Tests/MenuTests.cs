@@ -43,6 +43,20 @@ public class MenuTests
 		Assert.Same(Play.Tile(199, 16), Play.Cube.CurrTile);
 	}
 
+	// Nothing listens to the menu's navigation in the builder's test play.
+	[Fact]
+	public void EscapeInTheBuildersTestPlayOpensThePromptArrowsMoveItAndEscapeClosesIt()
+	{
+		Driver.Boot("Builder Scene");
+		Play.Keys("wait 5", "press Test Button", "wait 120");
+		Assert.Equal("Level Testing", Play.Scene);
+		Assert.Equal("", Play.Errors("Escape", "wait 12", "DownArrow", "wait 12"));
+		Assert.Equal(MenuStage.Prompt, Stage);
+		Assert.Equal(1, Prompt.Instance.promptIndex);
+		Menu("Escape");
+		Assert.Equal(MenuStage.Off, Stage);
+	}
+
 	[Fact]
 	public void ExitAsksYesOrNoAndOnlyYesQuits()
 	{

@@ -41,6 +41,9 @@ public class MovementTests
 		// Facing East, Up is x+1 and Right is z-1.
 		Go("A", "UpArrow", "RightArrow");
 		At(203, 273, 0.5f);
+		// Six moves and the resumed game's landing, counted once as in a new game; placing Blue stores the stats.
+		Go("X", "LeftArrow");
+		Assert.Equal(7, Play.Stat("TilesTraveled"));
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text.Json;
 using UnityEngine;
@@ -16,6 +17,17 @@ static class Play
 	public static void Keys(params string[] lines)
 	{
 		foreach (string line in lines) Driver.Run(line);
+	}
+
+	// What the game writes to standard error while the steps run.
+	public static string Errors(params string[] lines)
+	{
+		TextWriter was = Console.Error;
+		StringWriter err = new StringWriter();
+		Console.SetError(err);
+		try { Keys(lines); }
+		finally { Console.SetError(was); }
+		return err.ToString();
 	}
 
 	public static string Scene => SceneManager.GetActiveScene().name;

@@ -62,6 +62,7 @@ public class ProgressTests
 		Go("LeftArrow", 13);
 		Go("UpArrow");
 		Assert.Contains("green", Story());
+		Assert.Equal(new Vector3(202, 4.5f, 75), GameObject.Find("Waypoint Marker").transform.position);
 		Go("DownArrow");
 		Go("LeftArrow", 14);
 		Assert.Equal(1, Prefs.GetInt("Relic_1_Green"));
