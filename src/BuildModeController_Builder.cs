@@ -333,6 +333,7 @@ public class BuildModeController_Builder : MonoBehaviour
 			}
 			else if (tile.InstalledCubes.Count != 0 && buildModeType == TileType.Normal)
 			{
+				foreach (Cube c in tile.InstalledCubes) c.RemoveCube(c);
 				tile.InstalledCubes.Clear();
 			}
 			else

@@ -327,9 +327,8 @@ public class TileVisuals : MonoBehaviour {
 		if (tile.VisibleType == TileType.Hidden)
 		{
 			tileGO.SetActive (false);
-			// In build mode the tile is removed from the shared map; in play mode its entry is set
-			// to null instead.
-			tileGOMap.Remove (tile);
+			// As in play mode, the entry is set to null, so the tile gets an object again when it shows.
+			tileGOMap [tile] = null;
 			tileMeshMap.Remove (tile);
 			tileMaterialMap.Remove (tile);
 			tileYPositionMap.Remove (tile);

@@ -423,6 +423,10 @@ public class VisualsController : MonoBehaviour
 		{
 			YellowCubeObject = null;
 		}
+		if (RedCubeObject == obj)
+		{
+			RedCubeObject = null;
+		}
 
 		LevelController.Instance.Level.installedObjects.Remove(obj);
 

@@ -135,6 +135,26 @@ public class BuilderTests
 		});
 	}
 
+	// The start cube removed, Red placed, removed and placed elsewhere, a Hidden row rebuilt Normal at height 1.
+	[Fact]
+	public void WhatTheBuilderRemovesOrRebuildsIsSavedAndDrawnAsItShows()
+	{
+		KeepingLevelFile(() =>
+		{
+			Open(Over(199, 15), "click 0", "press Cube Button", "press Next Color Button", "press Next Color Button", "press Next Color Button",
+				"press Next Color Button", "press Next Color Button", "press Next Color Button", Over(198, 18), "click 0",
+				"select Type Dropdown 1", "click 0", "press Cube Button", Over(197, 17), "click 0",
+				"select Type Dropdown 2", Over(190, 20), "hold mouse 0", Over(192, 20), "release mouse 0",
+				"Alpha1", "select Type Dropdown 1", Over(190, 20), "hold mouse 0", Over(192, 20), "release mouse 0", "wait 1");
+			for (int x = 190; x <= 192; x++)
+				Assert.Equal(1, VisualsController.Instance.tileGameObjectMap[Play.Tile(x, 20)].transform.position.y);
+			Play.Keys("press Save Button", "press Save Level Button", Over(150, 0), "press Load Button", "press Load Level Button", "wait 5");
+			Assert.Empty(CubeController.Instance.Cubes);
+			Assert.Equal("Red", Play.Tile(197, 17).InstalledObject.ObjectColor);
+			Assert.Null(Play.Tile(198, 18).InstalledObject);
+		});
+	}
+
 	[Fact]
 	public void ClearTestAndExitButtons()
 	{
