@@ -78,11 +78,12 @@ public static class Scenes
 		return new[] { pool, tile };
 	}
 
-	// What the start screen keeps for the game.
+	// What the start screen keeps for the game; what an earlier scene kept is found, not made again.
 	static GameObject[] Kept(bool fill)
 	{
-		Obj("Controller", null, typeof(SteamManager), typeof(SteamControl), typeof(StatsAndAchievements), typeof(PersoClient));
-		return new[] { Obj("Audio Controller", null, typeof(AudioController)) }.Concat(Pool(fill)).ToArray();
+		if (GameObject.Find("Controller") == null)
+			Obj("Controller", null, typeof(SteamManager), typeof(SteamControl), typeof(StatsAndAchievements), typeof(PersoClient));
+		return new[] { GameObject.Find("Audio Controller") ?? Obj("Audio Controller", null, typeof(AudioController)) }.Concat(Pool(fill)).ToArray();
 	}
 
 	static void StartScreen()
@@ -226,7 +227,8 @@ public static class Scenes
 	static void Builder()
 	{
 		Handlers.Clear();
-		Pool(true);
+		// The builder keeps the audio, as the start screen does, for the play it opens.
+		UnityEngine.Object.DontDestroyOnLoad(Kept(true)[0]);
 		Obj("EventSystem", null, typeof(EventSystem));
 		// Rotations by CameraDirection: All, North, East, South, West.
 		Transform dt = Obj("Directions", null).transform;

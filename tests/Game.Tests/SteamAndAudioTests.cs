@@ -63,6 +63,16 @@ public class SteamAndAudioTests
 		Assert.True(music.loop && music.isPlaying);
 	}
 
+	// The builder keeps the audio for the play it opens, as the start screen does.
+	[Fact]
+	public void PlayOpenedFromTheBuilderPlaysTheZonesPlaylist()
+	{
+		Driver.Boot("Builder Scene");
+		Assert.Equal("", Play.Errors("press Play Level Button", "wait 120"));
+		Assert.Equal("Level 0", Play.Scene);
+		Assert.True(Source("Background Audio").isPlaying);
+	}
+
 	[Fact]
 	public void EffectsPlayOnTheCubeTheButtonAndTheMenuAtTheVolumeSet()
 	{
