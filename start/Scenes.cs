@@ -160,6 +160,7 @@ public static class Scenes
 		Set(gc.Get<EnemyController>(), "enemyPrefab", enemy);
 		UI(gc.Get<CubeDeath>());
 		UI(gc.Get<CubeSwap>());
+		gc.transform.FindChild("ringCanvas").gameObject.SetActive(false);
 
 		GameObject pc = Obj("Particles", null, typeof(ParticleController));
 		Set(pc.Get<ParticleController>(), "particlesTrans", pc.transform);
@@ -184,7 +185,9 @@ public static class Scenes
 		Set(door, "rotationTransforms", r4);
 		UI(door, "progressMarkers:4");
 
+		// At the centre of the zone-100 finale, with the fade's canvas clear.
 		EndController end = Obj("End", null, typeof(EndController), typeof(AudioSource)).Get<EndController>();
+		end.transform.position = new Vector3(202, 0.5f, 738);
 		GameObject[] endCubes = Enumerable.Range(0, 4).Select(i => Obj("End Cube " + i, end.transform, typeof(MeshFilter), typeof(MeshRenderer))).ToArray();
 		foreach (GameObject c in endCubes) c.SetActive(false);
 		Set(end, "cubes", endCubes);
@@ -192,6 +195,7 @@ public static class Scenes
 		Obj("EndCube", end.transform, typeof(MeshFilter), typeof(MeshRenderer));
 		Obj("Sparkle_Particle_System", end.transform, typeof(ParticleSystem));
 		Obj("Credits Panel", end.transform, typeof(Image));
+		end.transform.FindChild("canvasGroup").gameObject.Get<CanvasGroup>().alpha = 0;
 
 		GameObject music = Obj("Background Audio", null, typeof(AudioSource)), second = Obj("Second Source", null, typeof(AudioSource));
 		Obj("Cursor", null, typeof(CursorVisibility));
@@ -249,9 +253,9 @@ public static class Scenes
 
 		Transform ui = Obj("Builder UI", null, typeof(Canvas)).transform;
 		UI(cp.Get<CameraController_Builder>());
-		// Options in TileType order, one cursor for each.
+		// Options in TileType order up to Teleport, the types the builder draws, one cursor for each.
 		Dropdown type = Obj("Type Dropdown", ui, typeof(Dropdown)).Get<Dropdown>();
-		string[] types = Enum.GetNames(typeof(TileType)).TakeWhile(n => n != "Button_Down").ToArray();
+		string[] types = Enum.GetNames(typeof(TileType)).TakeWhile(n => n != "Hole").ToArray();
 		type.options = types.Select(n => new Dropdown.OptionData(n)).ToList();
 		type.value = (int)TileType.Normal;
 		Transform ct = Obj("Cursors", null).transform;

@@ -115,8 +115,9 @@ public class ProgressTests
 		Play.Keys("wait 600");
 		Assert.Equal(new Vector3(202, 0.5f, 738), CubeVisualsController.Instance.cubeMap[Play.Cube].transform.position);
 		Assert.True(GameObject.Find("End Cube 0").activeSelf);
-		Play.Keys("wait 8000");
-		Assert.True(GameObject.Find("Credits Panel").transform.position.y > 0);
+		// The credits rise within a minute of the last relic.
+		Play.Keys("wait 3000");
+		Assert.True(GameObject.Find("Credits Panel").transform.position.y > 1);
 		Play.Keys("Escape", "wait 10");
 		Assert.Equal("Start", Play.Scene);
 		Assert.Equal(0, Prefs.GetInt("Relic_1_Green"));
