@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -119,6 +120,15 @@ public class MovementTests
 		At(205, 271, 0.5f);
 		Go("LeftArrow");
 		At(204, 271, 0.5f);
+	}
+
+	[Fact]
+	public void ACubeRidingOntoAnElevatorPushesTheCubeOnItUpOnTop()
+	{
+		// The Orange elevator (201,273), one high, west of (202,273): Blue is offered there after three turns.
+		Go("DownArrow", "X", "S", "S", "S", "LeftArrow", "LeftArrow");
+		At(201, 273, 1.5f);
+		Assert.Equal(2.5f, CubeController.Instance.Cubes.Single(c => c.CubeType == CubeType.Blue).Y);
 	}
 
 	[Fact]
