@@ -74,6 +74,37 @@ public class ProgressTests
 		Assert.Equal(1, Play.Stat("NumLevelsFinished"));
 	}
 
+	// Space until the cube of this type is controlled, five at the most.
+	static void ControlTo(CubeType type)
+	{
+		for (int i = 0; i < 5 && Play.Cube.CubeType != type; i++) Go("Space");
+	}
+
+	// A game resumed in zone 7 with the four colours: each in turn is placed north of the white cube and steps onto its relic, beside its cage.
+	[Fact]
+	public void CagingZone7sFourRelicsLeadsIntoZone8sLesson()
+	{
+		Driver.Boot("Start");
+		Prefs.SetInt("Current_Zone", 7);
+		foreach (string c in new[] { "Blue", "Green", "Pink", "Yellow" }) Prefs.SetInt(c + "_Cube", 1);
+		Play.Keys("wait 120", "Return", "wait 300");
+		foreach (var (colour, side) in new[] { (CubeType.Blue, "RightArrow"), (CubeType.Green, "LeftArrow"), (CubeType.Yellow, "RightArrow"), (CubeType.Pink, "LeftArrow") })
+		{
+			Go("X");
+			Go("UpArrow");
+			ControlTo(colour);
+			Go(side);
+			if (colour == CubeType.Pink) break;
+			ControlTo(CubeType.White);
+			Go("DownArrow");
+		}
+		Play.Keys("wait 300");
+		Assert.Equal(8, Prefs.GetInt("Current_Zone"));
+		Assert.Same(Play.Tile(202, 247), Play.Cube.CurrTile);
+		Go("UpArrow", 9);
+		Assert.Equal("Go to the marker. Enter closes this.", Prompt("Tutorial"));
+	}
+
 	[Fact]
 	public void SpaceShowsTheZoneStoryOverTheCubePieceByPiece()
 	{
