@@ -93,26 +93,20 @@ public class BuilderTests
 	{
 		KeepingLevelFile(() =>
 		{
-			StringWriter log = new StringWriter();
-			TextWriter err = Console.Error;
-			Console.SetError(log);
-			try
-			{
-				Open("press Raise Height Button", "press Raise Height Button", "press Lower Height Button",
-					"press Next Color Button", "press Next Color Button", "press Next Color Button", "press Previous Color Button",
-					Over(190, 20), "click 0",
-					"press Zone Button", "type Door Index Field 7", "click 0", "wait 1");
-				Assert.Equal("Zone= 7", Text("zoneText"));
-				Play.Keys("press Cancel Mode Button",
-					"press Relic Button", "press Cage Button", Over(198, 16), "click 0", "press Cancel Mode Button",
-					"press Select Button", "click 0", "type Door Index Field 4", "press Save Door Index Button", "press Cancel Mode Button",
-					"press Start Button", Over(197, 17), "click 0", "press Cancel Mode Button",
-					"press Cube Button", Over(198, 18), "click 0", "press Cancel Mode Button",
-					"press Select Button", Over(199, 11), "click 0", "click 0", Over(200, 12), "click 0", "press Cancel Mode Button",
-					"press Select Button", Over(196, 17), "click 0", Over(196, 19), "click 0", "press Cancel Mode Button");
-			}
-			finally { Console.SetError(err); }
-			Assert.Contains("You cannot link the teleport tile to itself", log.ToString());
+			Open();
+			string log = Play.Errors("press Raise Height Button", "press Raise Height Button", "press Lower Height Button",
+				"press Next Color Button", "press Next Color Button", "press Next Color Button", "press Previous Color Button",
+				Over(190, 20), "click 0",
+				"press Zone Button", "type Door Index Field 7", "click 0", "wait 1");
+			Assert.Equal("Zone= 7", Text("zoneText"));
+			log += Play.Errors("press Cancel Mode Button",
+				"press Relic Button", "press Cage Button", Over(198, 16), "click 0", "press Cancel Mode Button",
+				"press Select Button", "click 0", "type Door Index Field 4", "press Save Door Index Button", "press Cancel Mode Button",
+				"press Start Button", Over(197, 17), "click 0", "press Cancel Mode Button",
+				"press Cube Button", Over(198, 18), "click 0", "press Cancel Mode Button",
+				"press Select Button", Over(199, 11), "click 0", "click 0", Over(200, 12), "click 0", "press Cancel Mode Button",
+				"press Select Button", Over(196, 17), "click 0", Over(196, 19), "click 0", "press Cancel Mode Button");
+			Assert.Contains("You cannot link the teleport tile to itself", log);
 			Assert.Equal("1", Text("tileHeightValueText"));
 			Assert.Equal("Blue", Text("objectColorValueText"));
 
