@@ -56,7 +56,7 @@ public class CubeSwap : MonoBehaviour {
             return;
         }
 
-        if (activeCubes.Count == 2) {
+        if (activeCubes.Count < 2) {
             return;
         }
         // The search in FocusNextCube starts from the current cube, so the first candidate is the

@@ -109,6 +109,16 @@ public class ColouredCubeTests
 	}
 
 	[Fact]
+	public void WithOnlyTheWhiteAndYellowCubesOutXSAndEnterSwapThem()
+	{
+		Game(new[] { "Yellow" }, "UpArrow");
+		Play.Keys("Space", "wait 20", "X", "wait 5", "S", "wait 5", "Return", "wait 60");
+		At(Play.Cube, 199, 15);
+		Assert.Equal(CubeType.White, Play.Cube.CubeType);
+		At(CubeController.Instance.Cubes.Single(c => c != Play.Cube), 199, 16);
+	}
+
+	[Fact]
 	public void APinkCubeTeleportsOnTopOfTheChosenCube()
 	{
 		FourCubes();
