@@ -322,6 +322,9 @@ public class VisualsController : MonoBehaviour
 				relicPos.y += 3;
 				installedObjectMap[obj].transform.position = relicPos;
                 InstalledCubeController.Instance.StartCubeAnim(go, obj.ZoneIndex);
+				// The relic and its cage share the key, so only the cage counts the saved relic.
+				if (obj.relicType == RelicType.Cage)
+					ZoneController.Instance.SavedRelicProgress(obj.ZoneIndex);
 			}
 			
 		}

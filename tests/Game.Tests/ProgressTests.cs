@@ -95,6 +95,7 @@ public class ProgressTests
 			ControlTo(colour);
 			Go(side);
 			if (colour == CubeType.Pink) break;
+			Assert.Equal(7, Prefs.GetInt("Current_Zone"));
 			ControlTo(CubeType.White);
 			Go("DownArrow");
 		}
@@ -103,6 +104,26 @@ public class ProgressTests
 		Assert.Same(Play.Tile(202, 247), Play.Cube.CurrTile);
 		Go("UpArrow", 9);
 		Assert.Equal("Go to the marker. Enter closes this.", Prompt("Tutorial"));
+	}
+
+	// Zone 7 resumed with its Blue, Green and Yellow relics saved as caged: the Pink one, placed north of (202,227), completes it.
+	[Fact]
+	public void AResumedZoneCountsItsSavedRelics()
+	{
+		Driver.Boot("Start");
+		Prefs.SetInt("Current_Zone", 7);
+		foreach (string c in new[] { "Blue", "Green", "Pink", "Yellow" }) Prefs.SetInt(c + "_Cube", 1);
+		foreach (string c in new[] { "Blue", "Green", "Yellow" }) Prefs.SetInt("Relic_7_" + c, 1);
+		Play.Keys("wait 120", "Return", "wait 300");
+		Go("DownArrow", 3);
+		Go("X");
+		Go("S");
+		Go("UpArrow");
+		ControlTo(CubeType.Pink);
+		Go("LeftArrow");
+		Play.Keys("wait 300");
+		Assert.Equal(8, Prefs.GetInt("Current_Zone"));
+		Assert.Same(Play.Tile(202, 247), Play.Cube.CurrTile);
 	}
 
 	[Fact]
