@@ -80,14 +80,21 @@ public class ProgressTests
 		for (int i = 0; i < 5 && Play.Cube.CubeType != type; i++) Go("Space");
 	}
 
-	// A game resumed in zone 7 with the four colours: each in turn is placed north of the white cube and steps onto its relic, beside its cage.
-	[Fact]
-	public void CagingZone7sFourRelicsLeadsIntoZone8sLesson()
+	// A game resumed in zone 7 with the four colours and these of its relics saved as caged.
+	static void ResumeZone7(params string[] savedRelics)
 	{
 		Driver.Boot("Start");
 		Prefs.SetInt("Current_Zone", 7);
 		foreach (string c in new[] { "Blue", "Green", "Pink", "Yellow" }) Prefs.SetInt(c + "_Cube", 1);
+		foreach (string c in savedRelics) Prefs.SetInt("Relic_7_" + c, 1);
 		Play.Keys("wait 120", "Return", "wait 300");
+	}
+
+	// A game resumed in zone 7 with the four colours: each in turn is placed north of the white cube and steps onto its relic, beside its cage.
+	[Fact]
+	public void CagingZone7sFourRelicsLeadsIntoZone8sLesson()
+	{
+		ResumeZone7();
 		foreach (var (colour, side) in new[] { (CubeType.Blue, "RightArrow"), (CubeType.Green, "LeftArrow"), (CubeType.Yellow, "RightArrow"), (CubeType.Pink, "LeftArrow") })
 		{
 			Go("X");
@@ -106,15 +113,11 @@ public class ProgressTests
 		Assert.Equal("Go to the marker. Enter closes this.", Prompt("Tutorial"));
 	}
 
-	// Zone 7 resumed with its Blue, Green and Yellow relics saved as caged: the Pink one, placed north of (202,227), completes it.
+	// Blue, Green and Yellow saved: the Pink cube, placed north of (202,227), cages the last relic and completes the zone.
 	[Fact]
 	public void AResumedZoneCountsItsSavedRelics()
 	{
-		Driver.Boot("Start");
-		Prefs.SetInt("Current_Zone", 7);
-		foreach (string c in new[] { "Blue", "Green", "Pink", "Yellow" }) Prefs.SetInt(c + "_Cube", 1);
-		foreach (string c in new[] { "Blue", "Green", "Yellow" }) Prefs.SetInt("Relic_7_" + c, 1);
-		Play.Keys("wait 120", "Return", "wait 300");
+		ResumeZone7("Blue", "Green", "Yellow");
 		Go("DownArrow", 3);
 		Go("X");
 		Go("S");
