@@ -389,6 +389,11 @@ public class AudioController : MonoBehaviour
     {
         AudioSource source;
 
+        // "Level 0" can load before Start or before LoadResources has all 16 tracks, so the
+        // playlist waits for them.
+        while (backgroundTracks == null || backgroundTracks.Count < 16)
+            yield return null;
+
         // Sources alternate per track, so the next track can fade in while the previous one fades
         // out.
         if (useSecondSource == false)

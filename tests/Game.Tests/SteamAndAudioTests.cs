@@ -63,6 +63,15 @@ public class SteamAndAudioTests
 		Assert.True(music.loop && music.isPlaying);
 	}
 
+	// A designer opens "Level 0" directly: its playlist waits for the tracks still loading.
+	[Fact]
+	public void Level0OpenedDirectlyPlaysItsPlaylistOnceTheTracksHaveLoaded()
+	{
+		Driver.Boot("Level 0");
+		Play.Keys("wait 120");
+		Assert.True(Source("Background Audio").isPlaying);
+	}
+
 	// The builder keeps the audio for the play it opens, as the start screen does.
 	[Fact]
 	public void PlayOpenedFromTheBuilderPlaysTheZonesPlaylist()
