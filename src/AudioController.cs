@@ -436,7 +436,7 @@ public class AudioController : MonoBehaviour
 
     /// <summary>
     /// Fading in at 0.08 per second, 0 to 1 takes 12.5 s. If BackgroundVolume is 0, the loop never
-    /// runs.
+    /// runs; it stops when the playlist ends, so the fade-out that ends it can take the source.
     /// </summary>
     private IEnumerator PlayClip(AudioSource source, AudioClip clip, int loopCount)
     {
@@ -453,7 +453,7 @@ public class AudioController : MonoBehaviour
             StartCoroutine(FadeOut(source, clip.length - 1.0f));
         }
 
-        while (source.volume < BackgroundVolume)
+        while (source.volume < BackgroundVolume && playPlaylist)
         {
             source.volume = Mathf.MoveTowards(source.volume, BackgroundVolume, 0.08f * Time.deltaTime);
             yield return null;
@@ -513,6 +513,8 @@ public class AudioController : MonoBehaviour
             // Lerp never reaches its target exactly, so the loop stops within 0.01 and snaps.
             while (source.volume < BackgroundVolume - 0.01f)
             {
+                // Once the playlist ends, the fade-out that ends it takes the source.
+                if (!playPlaylist) { yield break; }
                 source.volume = Mathf.Lerp(source.volume, BackgroundVolume, 0.5f * Time.deltaTime);
                 yield return null;
             }
@@ -537,17 +539,16 @@ public class AudioController : MonoBehaviour
 
     private IEnumerator FadeOut(AudioSource source, float waitTime)
     {
+        AudioClip clip = source.clip;
         yield return new WaitForSeconds(waitTime);
 
-        // Fades only while playPlaylist is true. MoveTowards reaches exactly 0, taking 12.5 s from
-        // volume 1.
-        if (playPlaylist)
+        // Fades only while the source keeps the clip it held when the fade was asked for, so the
+        // fades that end the playlist run and none fades a later track. MoveTowards reaches
+        // exactly 0, taking 12.5 s from volume 1.
+        while (source.volume > 0.0f && source.clip == clip)
         {
-            while (source.volume > 0.0f)
-            {
-                source.volume = Mathf.MoveTowards(source.volume, 0.0f, 0.08f * Time.deltaTime);
-                yield return null;
-            }
+            source.volume = Mathf.MoveTowards(source.volume, 0.0f, 0.08f * Time.deltaTime);
+            yield return null;
         }
     }
 

@@ -52,6 +52,9 @@ public class SteamAndAudioTests
 		Assert.Contains(music.clip.name, new[] { "loop_0", "loop_1", "sound_0" });
 		Assert.True(music.isPlaying);
 		Assert.Equal(0.45f, music.volume, 3);
+		// Half a minute on, the playlist plays on the second source.
+		Play.Keys("wait 1500");
+		Assert.True(Source("Second Source").isPlaying);
 		// Pads (199,11) -> (199,6), then (200,5) -> zone 99 (202,697).
 		Moves("Down Down Down Down");
 		Play.Keys("wait 120");
@@ -61,6 +64,10 @@ public class SteamAndAudioTests
 		Play.Keys("wait 200");
 		Assert.Equal("sound_10", music.clip.name);
 		Assert.True(music.loop && music.isPlaying);
+		// The playlist fades out under it.
+		Play.Keys("wait 400");
+		Assert.Equal(0, Source("Second Source").volume);
+		Assert.Equal(0.45f, music.volume, 3);
 	}
 
 	// A designer opens "Level 0" directly: its playlist waits for the tracks still loading.
