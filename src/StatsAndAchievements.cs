@@ -248,9 +248,14 @@ class StatsAndAchievements : MonoBehaviour
             SteamUserStats.SetStat("ButtonsPressed", m_nTotalButtonsPressed);
             SteamUserStats.SetStat("PortalsUsed", m_nTotalPortalsUsed);
             SteamUserStats.SetStat("RedRelicsCollected", m_nTotalRedRelicsCollected);
-            // Steam folds this session's tiles over its duration into a running average, and
-            // reading it back gives the updated value.
-            SteamUserStats.UpdateAvgRateStat("AverageSpeed", m_nTilesTraveled, m_flGameDurationSeconds);
+            // Steam folds the finished game's tiles over its duration into a running average once,
+            // and reading it back gives the updated value. The next game counts its tiles from 0.
+            if (m_flGameDurationSeconds > 0)
+            {
+                SteamUserStats.UpdateAvgRateStat("AverageSpeed", m_nTilesTraveled, m_flGameDurationSeconds);
+                m_nTilesTraveled = 0;
+                m_flGameDurationSeconds = 0;
+            }
 			SteamUserStats.GetStat("AverageSpeed", out m_flAverageSpeed);
 
 			// A false return means nothing was sent; keeping the flag set makes the next frame try
@@ -429,9 +434,11 @@ class StatsAndAchievements : MonoBehaviour
 			return;
 
 		m_nTotalGamesPlayed += 1;
-		m_nTilesTraveled = 0;
-		// This is measured in seconds of Time.time and is the divisor in the AverageSpeed update.
-		m_flGameDurationSeconds = Time.time - m_ulTickCountGameStart;
+		// A change ends the game that began at the last one and starts the next. The duration is
+		// measured in seconds of Time.time and is the divisor in the AverageSpeed update.
+		if (m_ulTickCountGameStart > 0)
+			m_flGameDurationSeconds = Time.time - m_ulTickCountGameStart;
+		m_ulTickCountGameStart = Time.time;
 		m_bStoreStats = true;
 	}
     #endregion

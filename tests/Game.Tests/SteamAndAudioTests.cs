@@ -30,6 +30,25 @@ public class SteamAndAudioTests
 		Assert.True(saved.GetProperty("achievements").GetProperty("ACH_TRAVEL_100_TILES").GetBoolean());
 	}
 
+	// A change of game state, as a door makes, ends the game begun at the start key: its tiles over its own time go into
+	// the average speed once, and the next game's length counts apart from it.
+	[Fact]
+	public void AGameStateChangeFoldsTheGamesTilesOverItsTimeIntoTheAverageSpeedOnce()
+	{
+		Driver.Boot("Start");
+		Play.Keys("wait 120", "Return");
+		float start = Time.time;
+		Play.Keys("wait 300");
+		// The landing and four moves; the fifth reaches the button at (196,17), whose press stores the stats again.
+		Moves("Up Up Left Left");
+		PersoClient.Instance.ChangeState();
+		double speed = 5 / (Time.time - start);
+		Play.Keys("wait 2");
+		Assert.Equal(speed, Play.Stat("AverageSpeed"), 0.01);
+		Moves("Left");
+		Assert.Equal(speed, Play.Stat("AverageSpeed"), 0.01);
+	}
+
 	[Fact]
 	public void TheSteamOverlayPausesTimeUntilItCloses()
 	{
