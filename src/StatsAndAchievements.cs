@@ -235,7 +235,8 @@ class StatsAndAchievements : MonoBehaviour
 			SteamUserStats.SetStat("CubesCollected", m_nTotalCubesCollected);
 			SteamUserStats.SetStat("NumGames", m_nTotalGamesPlayed);
 			SteamUserStats.SetStat("TilesTraveled", m_nTotalTilesTraveled);
-            // MaxTilesTraveled is sent only when it is larger than oldMaxTilesTraveled.
+            // MaxTilesTraveled is sent only when it is larger than oldMaxTilesTraveled, the value
+            // loaded from Steam.
             if (m_nMaxTilesTraveled > oldMaxTilesTraveled)
                 SteamUserStats.SetStat("MaxTilesTraveled", m_nMaxTilesTraveled);
             SteamUserStats.SetStat("NumDeaths", m_nTotalDeaths);
@@ -285,7 +286,8 @@ class StatsAndAchievements : MonoBehaviour
         // another event.
         m_nTilesTraveled += nDistance; // stat: tiles traveled in a game
         m_nTotalTilesTraveled += nDistance; // stat: total tiles traveled
-        m_nMaxTilesTraveled += nDistance; // stat: max tiles traveled
+        if (m_nTilesTraveled > m_nMaxTilesTraveled)
+            m_nMaxTilesTraveled = m_nTilesTraveled; // stat: max tiles traveled in a game
     }
 
     public void RegisterButtonPressed()
@@ -496,6 +498,7 @@ class StatsAndAchievements : MonoBehaviour
 				SteamUserStats.GetStat("CubesCollected", out m_nTotalCubesCollected);
 				SteamUserStats.GetStat("NumGames", out m_nTotalGamesPlayed);
 				SteamUserStats.GetStat("TilesTraveled", out m_nTotalTilesTraveled);
+				SteamUserStats.GetStat("MaxTilesTraveled", out oldMaxTilesTraveled);
 				SteamUserStats.GetStat("NumDeaths", out m_nTotalDeaths);
 				SteamUserStats.GetStat("NumLevelsFinished", out m_nTotalLevelsFinished);
 

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text.Json;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class SteamAndAudioTests
@@ -47,6 +48,22 @@ public class SteamAndAudioTests
 		Assert.Equal(speed, Play.Stat("AverageSpeed"), 0.01);
 		Moves("Left");
 		Assert.Equal(speed, Play.Stat("AverageSpeed"), 0.01);
+		Assert.Equal(5, Play.Stat("MaxTilesTraveled"));
+	}
+
+	// A new session whose game is shorter than the best an earlier one stored keeps that best.
+	[Fact]
+	public void AShorterGameKeepsTheBestDistanceStoredEarlier()
+	{
+		Driver.Boot("Start");
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "steam_stats.json"), "{\"stats\":{\"MaxTilesTraveled\":50}}");
+		Engine.Reset();
+		Scenes.Register();
+		SceneManager.LoadScene("Start");
+		Play.Keys("wait 120", "Return", "wait 300");
+		Moves("Up Up Left Left Left");
+		Assert.Equal(1, Play.Stat("ButtonsPressed"));
+		Assert.Equal(50, Play.Stat("MaxTilesTraveled"));
 	}
 
 	[Fact]
