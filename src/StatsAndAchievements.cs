@@ -160,21 +160,21 @@ class StatsAndAchievements : MonoBehaviour
                     }
                     break;
 				case Achievement.ACH_TRAVEL_100_TILES:
-					// The totals are compared for equality, so this fires only while the total
-					// sits exactly on the threshold.
-					if (m_nTotalTilesTraveled == 100)
+					// The totals are compared as at least the threshold, so a total that passes
+					// it between two checks still unlocks.
+					if (m_nTotalTilesTraveled >= 100)
 					{
                         UnlockAchievement(achievement);
                     }
                     break;
                 case Achievement.ACH_TRAVEL_1000_TILES:
-                    if (m_nTotalTilesTraveled == 1000)
+                    if (m_nTotalTilesTraveled >= 1000)
                     {
                         UnlockAchievement(achievement);
                     }
                     break;
                 case Achievement.ACH_TRAVEL_10000_TILES:
-                    if (m_nTotalTilesTraveled == 10000)
+                    if (m_nTotalTilesTraveled >= 10000)
                     {
                         UnlockAchievement(achievement);
                     }
