@@ -160,21 +160,21 @@ class StatsAndAchievements : MonoBehaviour
                     }
                     break;
 				case Achievement.ACH_TRAVEL_100_TILES:
-					// The totals are compared for equality, so this fires only while the total
-					// sits exactly on the threshold.
-					if (m_nTotalTilesTraveled == 100)
+					// The totals are compared as at least the threshold, so a total that passes
+					// it between two checks still unlocks.
+					if (m_nTotalTilesTraveled >= 100)
 					{
                         UnlockAchievement(achievement);
                     }
                     break;
                 case Achievement.ACH_TRAVEL_1000_TILES:
-                    if (m_nTotalTilesTraveled == 1000)
+                    if (m_nTotalTilesTraveled >= 1000)
                     {
                         UnlockAchievement(achievement);
                     }
                     break;
                 case Achievement.ACH_TRAVEL_10000_TILES:
-                    if (m_nTotalTilesTraveled == 10000)
+                    if (m_nTotalTilesTraveled >= 10000)
                     {
                         UnlockAchievement(achievement);
                     }
@@ -235,7 +235,8 @@ class StatsAndAchievements : MonoBehaviour
 			SteamUserStats.SetStat("CubesCollected", m_nTotalCubesCollected);
 			SteamUserStats.SetStat("NumGames", m_nTotalGamesPlayed);
 			SteamUserStats.SetStat("TilesTraveled", m_nTotalTilesTraveled);
-            // MaxTilesTraveled is sent only when it is larger than oldMaxTilesTraveled.
+            // MaxTilesTraveled is sent only when it is larger than oldMaxTilesTraveled, the value
+            // loaded from Steam.
             if (m_nMaxTilesTraveled > oldMaxTilesTraveled)
                 SteamUserStats.SetStat("MaxTilesTraveled", m_nMaxTilesTraveled);
             SteamUserStats.SetStat("NumDeaths", m_nTotalDeaths);
@@ -248,9 +249,14 @@ class StatsAndAchievements : MonoBehaviour
             SteamUserStats.SetStat("ButtonsPressed", m_nTotalButtonsPressed);
             SteamUserStats.SetStat("PortalsUsed", m_nTotalPortalsUsed);
             SteamUserStats.SetStat("RedRelicsCollected", m_nTotalRedRelicsCollected);
-            // Steam folds this session's tiles over its duration into a running average, and
-            // reading it back gives the updated value.
-            SteamUserStats.UpdateAvgRateStat("AverageSpeed", m_nTilesTraveled, m_flGameDurationSeconds);
+            // Steam folds the finished game's tiles over its duration into a running average once,
+            // and reading it back gives the updated value. The next game counts its tiles from 0.
+            if (m_flGameDurationSeconds > 0)
+            {
+                SteamUserStats.UpdateAvgRateStat("AverageSpeed", m_nTilesTraveled, m_flGameDurationSeconds);
+                m_nTilesTraveled = 0;
+                m_flGameDurationSeconds = 0;
+            }
 			SteamUserStats.GetStat("AverageSpeed", out m_flAverageSpeed);
 
 			// A false return means nothing was sent; keeping the flag set makes the next frame try
@@ -280,7 +286,8 @@ class StatsAndAchievements : MonoBehaviour
         // another event.
         m_nTilesTraveled += nDistance; // stat: tiles traveled in a game
         m_nTotalTilesTraveled += nDistance; // stat: total tiles traveled
-        m_nMaxTilesTraveled += nDistance; // stat: max tiles traveled
+        if (m_nTilesTraveled > m_nMaxTilesTraveled)
+            m_nMaxTilesTraveled = m_nTilesTraveled; // stat: max tiles traveled in a game
     }
 
     public void RegisterButtonPressed()
@@ -429,9 +436,11 @@ class StatsAndAchievements : MonoBehaviour
 			return;
 
 		m_nTotalGamesPlayed += 1;
-		m_nTilesTraveled = 0;
-		// This is measured in seconds of Time.time and is the divisor in the AverageSpeed update.
-		m_flGameDurationSeconds = Time.time - m_ulTickCountGameStart;
+		// A change ends the game that began at the last one and starts the next. The duration is
+		// measured in seconds of Time.time and is the divisor in the AverageSpeed update.
+		if (m_ulTickCountGameStart > 0)
+			m_flGameDurationSeconds = Time.time - m_ulTickCountGameStart;
+		m_ulTickCountGameStart = Time.time;
 		m_bStoreStats = true;
 	}
     #endregion
@@ -489,6 +498,7 @@ class StatsAndAchievements : MonoBehaviour
 				SteamUserStats.GetStat("CubesCollected", out m_nTotalCubesCollected);
 				SteamUserStats.GetStat("NumGames", out m_nTotalGamesPlayed);
 				SteamUserStats.GetStat("TilesTraveled", out m_nTotalTilesTraveled);
+				SteamUserStats.GetStat("MaxTilesTraveled", out oldMaxTilesTraveled);
 				SteamUserStats.GetStat("NumDeaths", out m_nTotalDeaths);
 				SteamUserStats.GetStat("NumLevelsFinished", out m_nTotalLevelsFinished);
 

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text.Json;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class SteamAndAudioTests
@@ -30,6 +31,41 @@ public class SteamAndAudioTests
 		Assert.True(saved.GetProperty("achievements").GetProperty("ACH_TRAVEL_100_TILES").GetBoolean());
 	}
 
+	// A change of game state, as a door makes, ends the game begun at the start key: its tiles over its own time go into
+	// the average speed once, and the next game's length counts apart from it.
+	[Fact]
+	public void AGameStateChangeFoldsTheGamesTilesOverItsTimeIntoTheAverageSpeedOnce()
+	{
+		Driver.Boot("Start");
+		Play.Keys("wait 120", "Return");
+		float start = Time.time;
+		Play.Keys("wait 300");
+		// The landing and four moves; the fifth reaches the button at (196,17), whose press stores the stats again.
+		Moves("Up Up Left Left");
+		PersoClient.Instance.ChangeState();
+		double speed = 5 / (Time.time - start);
+		Play.Keys("wait 2");
+		Assert.Equal(speed, Play.Stat("AverageSpeed"), 0.01);
+		Moves("Left");
+		Assert.Equal(speed, Play.Stat("AverageSpeed"), 0.01);
+		Assert.Equal(5, Play.Stat("MaxTilesTraveled"));
+	}
+
+	// A new session whose game is shorter than the best an earlier one stored keeps that best.
+	[Fact]
+	public void AShorterGameKeepsTheBestDistanceStoredEarlier()
+	{
+		Driver.Boot("Start");
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "steam_stats.json"), "{\"stats\":{\"MaxTilesTraveled\":50}}");
+		Engine.Reset();
+		Scenes.Register();
+		SceneManager.LoadScene("Start");
+		Play.Keys("wait 120", "Return", "wait 300");
+		Moves("Up Up Left Left Left");
+		Assert.Equal(1, Play.Stat("ButtonsPressed"));
+		Assert.Equal(50, Play.Stat("MaxTilesTraveled"));
+	}
+
 	[Fact]
 	public void TheSteamOverlayPausesTimeUntilItCloses()
 	{
@@ -52,6 +88,9 @@ public class SteamAndAudioTests
 		Assert.Contains(music.clip.name, new[] { "loop_0", "loop_1", "sound_0" });
 		Assert.True(music.isPlaying);
 		Assert.Equal(0.45f, music.volume, 3);
+		// Half a minute on, the playlist plays on the second source.
+		Play.Keys("wait 1500");
+		Assert.True(Source("Second Source").isPlaying);
 		// Pads (199,11) -> (199,6), then (200,5) -> zone 99 (202,697).
 		Moves("Down Down Down Down");
 		Play.Keys("wait 120");
@@ -61,6 +100,19 @@ public class SteamAndAudioTests
 		Play.Keys("wait 200");
 		Assert.Equal("sound_10", music.clip.name);
 		Assert.True(music.loop && music.isPlaying);
+		// The playlist fades out under it.
+		Play.Keys("wait 400");
+		Assert.Equal(0, Source("Second Source").volume);
+		Assert.Equal(0.45f, music.volume, 3);
+	}
+
+	// A designer opens "Level 0" directly: its playlist waits for the tracks still loading.
+	[Fact]
+	public void Level0OpenedDirectlyPlaysItsPlaylistOnceTheTracksHaveLoaded()
+	{
+		Driver.Boot("Level 0");
+		Play.Keys("wait 120");
+		Assert.True(Source("Background Audio").isPlaying);
 	}
 
 	// The builder keeps the audio for the play it opens, as the start screen does.
