@@ -147,16 +147,16 @@ public class HintsController : MonoBehaviour {
         {
             AddGeneralToList(location);
         }
-        bool allUsed = false;
+        bool allUsed = true;
         for (int i = 0; i < hintsTexts[location].Count; i++)
         {
-            if (hintUsedMap[location][i])
+            if (!hintUsedMap[location][i])
             {
-                allUsed = true;
+                allUsed = false;
                 break;
             }
         }
-        if (!allUsed)
+        if (allUsed)
         {
             for (int i = 0; i < hintsTexts[location].Count; i++)
             {
@@ -166,11 +166,11 @@ public class HintsController : MonoBehaviour {
         int index = 0;
         while (hintUsedMap[location][index])
         {
-            // With int arguments, Random.Range excludes its upper bound, so the last entry is
-            // never picked here.
-            index = Random.Range(0, hintsTexts[location].Count - 1);
+            // With int arguments, Random.Range excludes its upper bound, so any entry can be
+            // picked here.
+            index = Random.Range(0, hintsTexts[location].Count);
         }
-        hintUsedMap[location][index] = false;
+        hintUsedMap[location][index] = true;
         return hintsTexts[location][index];
     }
 }

@@ -152,6 +152,15 @@ public class ProgressTests
 		Assert.True(panel.localPosition.x < -750);
 	}
 
+	// Past the zone's own hint, H picks a hint not shown yet, so the general hints come up too.
+	[Fact]
+	public void RepeatedHShowsTheGeneralHintsToo()
+	{
+		Play.NewGame();
+		var shown = Enumerable.Range(0, 10).Select(_ => { Play.Keys("H", "wait 5"); return Prompt("Hints"); }).ToList();
+		Assert.Contains("Blue cubes can stand on hidden tiles.", shown);
+	}
+
 	[Fact]
 	public void CompletingZone100GathersTheRelicsRollsTheCreditsAndEscapeResetsProgress()
 	{
