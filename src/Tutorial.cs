@@ -92,8 +92,9 @@ public class Tutorial : MonoBehaviour {
         //see if we are in process of having our first cube placed
         LevelController.Instance.Level.RegisterCubePlaced(OnFirstCubePlaced);
 
-        // Saved steps 0 to 3 restart at 0, and 4 to 7 resume as saved. Anything above 7 jumps to
-        // 11 with the cube steps marked done, so a saved 9 resumes at 11.
+        // Saved steps 0 to 3 restart at 0, and 4 to 7 resume as saved with activation, unlocked
+        // at step 3, left on. Anything above 7 jumps to 11 with the cube steps marked done, so a
+        // saved 9 resumes at 11.
         tutorialIndex = Prefs.GetInt("TutorialIndex");
         if (tutorialIndex <= 3) tutorialIndex = 0;
         if (tutorialIndex > 7) {
@@ -108,7 +109,7 @@ public class Tutorial : MonoBehaviour {
 
         //lockout input functions to start
         CameraController.Instance.canRotate = false;
-        CubeActivation.Instance.canActivate = false;
+        CubeActivation.Instance.canActivate = tutorialIndex > 3;
         CubeReturn.Instance.canReturn = false;
         //start the introduction
         Invoke("FirstTextPrompt", 3f);
