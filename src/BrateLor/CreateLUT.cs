@@ -28,7 +28,7 @@ namespace BrateLor
 					for(int i = 1; i < steps - 1; i ++)
 					{
 
-						Color color = gradient.Evaluate( ((float)i / (float)steps) );
+						Color color = gradient.Evaluate( ((float)i / (float)(steps - 1)) );
 
 						texture.SetPixel(i, 0, color);
 
@@ -55,7 +55,7 @@ namespace BrateLor
 					for(int i = 1; i < steps - 1; i ++)
 					{
 						
-						float value = curve.Evaluate( ((float)i / (float)steps) );
+						float value = curve.Evaluate( ((float)i / (float)(steps - 1)) );
 						
 						texture.SetPixel(i, 0, new Color(0.0f, 0.0f, 0.0f, value));
 						

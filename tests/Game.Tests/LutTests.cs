@@ -16,14 +16,14 @@ public class LutTests
 		CreateLUT.fromGradient(5, gradient, ref lut);
 		Assert.Equal(5, lut.width);
 		AssertColor(new Color(1, 0, 0, 1), lut.GetPixel(0, 0));
-		AssertColor(new Color(0.6f, 0, 0.4f, 0.6f), lut.GetPixel(2, 0)); // pixel i samples i / steps
+		AssertColor(new Color(0.5f, 0, 0.5f, 0.5f), lut.GetPixel(2, 0)); // pixel i samples i / (steps - 1)
 		AssertColor(new Color(0, 0, 1, 0), lut.GetPixel(4, 0));
 
 		AnimationCurve curve = new AnimationCurve(new Keyframe(0, 0.2f), new Keyframe(1, 1));
 		Texture2D gradientLut = lut;
 		CreateLUT.fromAnimationCurve(5, curve, ref lut);
 		Assert.Equal(0.2f, lut.GetPixel(0, 0).a, 4);
-		Assert.Equal(0.52f, lut.GetPixel(2, 0).a, 4);
+		Assert.Equal(0.6f, lut.GetPixel(2, 0).a, 4);
 		Assert.Equal(1f, lut.GetPixel(4, 0).a, 4);
 
 		Engine.Frame();
