@@ -141,10 +141,10 @@ public class EndController : MonoBehaviour
 		} 
 		
 		yield return new WaitForSeconds(1f); 
-		endTiles.Add(level.GetTileAt(202, 739)); 
-		// First ring is the 3x3 border with x 201–203 and z 738–740, plus the centre tile (202,
-		// 739).
-		Pulse(201, 738, 3, 8); 
+		endTiles.Add(level.GetTileAt(202, 738)); 
+		// First ring is the 3x3 border with x 201–203 and z 737–739, plus the centre tile (202,
+		// 738).
+		Pulse(201, 737, 3, 8); 
 
 		StartCoroutine(SetCamera()); 
 
