@@ -12,7 +12,7 @@ public class BackgroundParticleController : MonoBehaviour
 
     private void OnEnable()
     {
-        if (Instance != null) { Debug.LogError("-- BackgroundParticleController -- You cannot have two of these"); return; }
+        if (Instance != null && Instance != this) { Debug.LogError("-- BackgroundParticleController -- You cannot have two of these"); return; }
         Instance = this;
     }
 

@@ -20,7 +20,7 @@ public class EasyMode : MonoBehaviour
 
 	private void OnEnable() 
 	{ 
-		if(Instance != null) 
+		if(Instance != null && Instance != this) 
 		{ 
 			Debug.LogError("-- EasyMode -- You cannot have two of these"); 
 			return; 
