@@ -1045,9 +1045,10 @@ public class Introduction : MonoBehaviour
         {
             case TriggerType.Destination:
 
-                // Any step other than 1 at (202, 167) starts zone 5. Setting step 1 stops this
-                // branch from cloning the markers again on later arrivals.
-                if(tutorialIndex != 1 && cube.X == 202 && cube.Z == 167)
+                // Any step other than 1 at (202, 167) starts zone 5 once. The marker clones kept in
+                // extraWaypoints stop this branch from running again on later arrivals, also after
+                // the button step sets step 0.
+                if(tutorialIndex != 1 && extraWaypoints.Count == 0 && cube.X == 202 && cube.Z == 167)
                 {
                     if(timerCoroutine == null)
                     {
