@@ -354,6 +354,9 @@ public class StoryTextController : MonoBehaviour {
 			StartCoroutine(FadeOut(characters, i, orderMap[i], fadeTextElements, type));
 		}
 
+		// The next text waits until these pieces have faded out, 3 seconds on.
+		yield return new WaitForSeconds(3);
+
 		//check queue
 		//queue up next fadein
 		if (coQueue.Count > 0) {
@@ -365,7 +368,6 @@ public class StoryTextController : MonoBehaviour {
 			coRunning = false;
 
 		//then despawn
-		yield return new WaitForSeconds(3);
 		// The canvas is despawned 3 seconds after the fade-outs start.
 		ObjectPool.Despawn(newCanvas);
 	}
