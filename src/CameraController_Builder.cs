@@ -48,7 +48,10 @@ public class CameraController_Builder : MonoBehaviour
 			// directions is indexed by the enum value, so it needs one transform per
 			// CameraDirection in enum order.
 			transform.localRotation = directions[(int)CamDirection].rotation;
-			cbCameraDirectionChanged(CamDirection);
+			if(cbCameraDirectionChanged != null)
+			{
+				cbCameraDirectionChanged(CamDirection);
+			}
 		}
 
 		if(Input.GetKeyDown(KeyCode.D))
@@ -64,7 +67,10 @@ public class CameraController_Builder : MonoBehaviour
 
 			directionText.text = CamDirection.ToString();
 			transform.localRotation = directions[(int)CamDirection].rotation;
-			cbCameraDirectionChanged(CamDirection);
+			if(cbCameraDirectionChanged != null)
+			{
+				cbCameraDirectionChanged(CamDirection);
+			}
 		}
 	}
 
@@ -81,7 +87,10 @@ public class CameraController_Builder : MonoBehaviour
 
 		directionText.text = CamDirection.ToString();
 		transform.localRotation = directions[(int)CamDirection].rotation;
-		cbCameraDirectionChanged(CamDirection);
+		if(cbCameraDirectionChanged != null)
+		{
+			cbCameraDirectionChanged(CamDirection);
+		}
 	}
 
 	public void PreviousDirection()
@@ -97,7 +106,10 @@ public class CameraController_Builder : MonoBehaviour
 
 		directionText.text = CamDirection.ToString();
 		transform.localRotation = directions[(int)CamDirection].rotation;
-		cbCameraDirectionChanged(CamDirection);
+		if(cbCameraDirectionChanged != null)
+		{
+			cbCameraDirectionChanged(CamDirection);
+		}
 	}
 
 	public void TriggerTileCheckWithCameraCB()
