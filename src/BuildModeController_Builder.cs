@@ -662,6 +662,15 @@ public class BuildModeController_Builder : MonoBehaviour
 			return;
 		}
 
+		// A partner that either tile had is unlinked, so that no tile keeps a one-sided link.
+		if(selectedTile.LinkedTeleportTile != null)
+		{
+			selectedTile.LinkedTeleportTile.LinkedTeleportTile = null;
+		}
+		if(tile.LinkedTeleportTile != null)
+		{
+			tile.LinkedTeleportTile.LinkedTeleportTile = null;
+		}
 		selectedTile.LinkedTeleportTile = tile;
 		tile.LinkedTeleportTile = selectedTile;
 		selectedTile = null;

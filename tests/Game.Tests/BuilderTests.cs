@@ -124,6 +124,7 @@ public class BuilderTests
 			Assert.Null(Play.Tile(201, 15).InstalledObject);
 			Assert.Same(Play.Tile(200, 12), Play.Tile(199, 11).LinkedTeleportTile);
 			Assert.Same(Play.Tile(199, 11), Play.Tile(200, 12).LinkedTeleportTile);
+			Assert.Null(Play.Tile(199, 6).LinkedTeleportTile);
 			Assert.Same(Play.Tile(196, 17), child.ParentButton);
 			Assert.Equal(TileType.Normal, child.VisibleType);
 		});
