@@ -527,6 +527,7 @@ public class BuildModeController_Builder : MonoBehaviour
 						//Move the existing one 
 						if (FindObjectOfType<CubeVisualsController>().StartObject != null)
 						{
+							FindObjectOfType<CubeVisualsController>().StartObject.CurrTile.UnAssignCube(FindObjectOfType<CubeVisualsController>().StartObject);
 							FindObjectOfType<CubeVisualsController>().StartObject.CurrTile = tile;
 							FindObjectOfType<CubeVisualsController>().StartObject.DestTile = tile;
 							tile.AssignCube(FindObjectOfType<CubeVisualsController>().StartObject);

@@ -102,7 +102,7 @@ public class BuilderTests
 			log += Play.Errors("press Cancel Mode Button",
 				"press Relic Button", "press Cage Button", Over(198, 16), "click 0", "press Cancel Mode Button",
 				"press Select Button", "click 0", "type Door Index Field 4", "press Save Door Index Button", "press Cancel Mode Button",
-				"press Start Button", Over(197, 17), "click 0", "press Cancel Mode Button",
+				"press Start Button", Over(197, 17), "click 0", "press Cancel Mode Button", Over(199, 15), "click 0",
 				"press Cube Button", Over(198, 18), "click 0", "press Cancel Mode Button",
 				"press Select Button", Over(199, 11), "click 0", "click 0", Over(200, 12), "click 0", "press Cancel Mode Button",
 				"press Select Button", Over(196, 17), "click 0", Over(196, 19), "click 0", "press Cancel Mode Button");
