@@ -171,6 +171,10 @@ public class BuildModeController_Builder : MonoBehaviour
 	{
 		tileBuildMode = false;
 		teleportLinkMode = true;
+		if (teleportLinkGO != null)
+		{
+			Destroy(teleportLinkGO);
+		}
 		// A line is drawn only when the teleport already has a partner, at height 1 between the
 		// tiles' X/Z positions.
 		if (selectedTile != null && selectedTile.LinkedTeleportTile != null)
@@ -717,7 +721,7 @@ public class BuildModeController_Builder : MonoBehaviour
 
 	/// <summary>
 	/// Empty text is skipped but other non-numeric text makes int.Parse throw. In relic-link mode
-	/// the relic's zone is written, otherwise selectedTile's DoorIndex.
+	/// the relic's zone is written, otherwise selectedTile's DoorIndex if a tile is selected.
 	/// </summary>
 	public void SaveDoorIndex()
 	{
@@ -728,7 +732,7 @@ public class BuildModeController_Builder : MonoBehaviour
 		}
 		else
 		{
-			if (doorIndexText.text != string.Empty)
+			if (doorIndexText.text != string.Empty && selectedTile != null)
 				selectedTile.DoorIndex = int.Parse(doorIndexText.text);
 		}
 	}
