@@ -543,12 +543,12 @@ public class BuildModeController_Builder : MonoBehaviour
 
 						break;
 					case "Cube":
-						// Each colour has at most one cube. An existing cube is moved: its old
-						// tile's InstalledObject is cleared before it is reassigned.
+						// Each colour has at most one cube. An existing cube is moved onto a free tile:
+						// its old tile's InstalledObject is cleared before it is reassigned.
 						switch (objectColor)
 						{
 							case ObjectColor.White:
-								if (FindObjectOfType<VisualsController>().GreenCubeObject != null)
+								if (FindObjectOfType<VisualsController>().GreenCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile = tile;
@@ -560,7 +560,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Orange:
-								if (FindObjectOfType<VisualsController>().GreenCubeObject != null)
+								if (FindObjectOfType<VisualsController>().GreenCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile = tile;
@@ -572,7 +572,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Blue:
-								if (FindObjectOfType<VisualsController>().BlueCubeObject != null)
+								if (FindObjectOfType<VisualsController>().BlueCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().BlueCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().BlueCubeObject.ParentTile = tile;
@@ -584,7 +584,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Green:
-								if (FindObjectOfType<VisualsController>().GreenCubeObject != null)
+								if (FindObjectOfType<VisualsController>().GreenCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile = tile;
@@ -596,7 +596,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Pink:
-								if (FindObjectOfType<VisualsController>().PinkCubeObject != null)
+								if (FindObjectOfType<VisualsController>().PinkCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().PinkCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().PinkCubeObject.ParentTile = tile;
@@ -608,7 +608,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Yellow:
-								if (FindObjectOfType<VisualsController>().YellowCubeObject != null)
+								if (FindObjectOfType<VisualsController>().YellowCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().YellowCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().YellowCubeObject.ParentTile = tile;
@@ -620,7 +620,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Red:
-								if (FindObjectOfType<VisualsController>().RedCubeObject != null)
+								if (FindObjectOfType<VisualsController>().RedCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().RedCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().RedCubeObject.ParentTile = tile;

@@ -103,7 +103,7 @@ public class BuilderTests
 				"press Relic Button", "press Cage Button", Over(198, 16), "click 0", "press Cancel Mode Button",
 				"press Select Button", "click 0", "type Door Index Field 4", "press Save Door Index Button", "press Cancel Mode Button",
 				"press Start Button", Over(197, 17), "click 0", "press Cancel Mode Button", Over(199, 15), "click 0",
-				"press Cube Button", Over(198, 18), "click 0", "press Cancel Mode Button",
+				"press Cube Button", Over(198, 18), "click 0", Over(197, 13), "click 0", "press Cancel Mode Button",
 				"press Select Button", Over(199, 11), "click 0", "click 0", Over(200, 12), "click 0", "press Cancel Mode Button",
 				"press Select Button", Over(196, 17), "click 0", Over(196, 19), "click 0", "press Cancel Mode Button");
 			Assert.Contains("You cannot link the teleport tile to itself", log);
@@ -121,6 +121,7 @@ public class BuilderTests
 			Assert.Equal(4, relic.InstalledObject.ZoneIndex);
 			Assert.Same(Play.Tile(197, 17), CubeController.Instance.Cubes[0].CurrTile);
 			Assert.Equal("Blue", Play.Tile(198, 18).InstalledObject.ObjectColor);
+			Assert.Equal("Yellow", Play.Tile(197, 13).InstalledObject.ObjectColor);
 			Assert.Null(Play.Tile(201, 15).InstalledObject);
 			Assert.Same(Play.Tile(200, 12), Play.Tile(199, 11).LinkedTeleportTile);
 			Assert.Same(Play.Tile(199, 11), Play.Tile(200, 12).LinkedTeleportTile);
