@@ -171,6 +171,10 @@ public class BuildModeController_Builder : MonoBehaviour
 	{
 		tileBuildMode = false;
 		teleportLinkMode = true;
+		if (teleportLinkGO != null)
+		{
+			Destroy(teleportLinkGO);
+		}
 		// A line is drawn only when the teleport already has a partner, at height 1 between the
 		// tiles' X/Z positions.
 		if (selectedTile != null && selectedTile.LinkedTeleportTile != null)
@@ -527,6 +531,7 @@ public class BuildModeController_Builder : MonoBehaviour
 						//Move the existing one 
 						if (FindObjectOfType<CubeVisualsController>().StartObject != null)
 						{
+							FindObjectOfType<CubeVisualsController>().StartObject.CurrTile.UnAssignCube(FindObjectOfType<CubeVisualsController>().StartObject);
 							FindObjectOfType<CubeVisualsController>().StartObject.CurrTile = tile;
 							FindObjectOfType<CubeVisualsController>().StartObject.DestTile = tile;
 							tile.AssignCube(FindObjectOfType<CubeVisualsController>().StartObject);
@@ -538,12 +543,12 @@ public class BuildModeController_Builder : MonoBehaviour
 
 						break;
 					case "Cube":
-						// Each colour has at most one cube. An existing cube is moved: its old
-						// tile's InstalledObject is cleared before it is reassigned.
+						// Each colour has at most one cube. An existing cube is moved onto a free tile:
+						// its old tile's InstalledObject is cleared before it is reassigned.
 						switch (objectColor)
 						{
 							case ObjectColor.White:
-								if (FindObjectOfType<VisualsController>().GreenCubeObject != null)
+								if (FindObjectOfType<VisualsController>().GreenCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile = tile;
@@ -555,7 +560,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Orange:
-								if (FindObjectOfType<VisualsController>().GreenCubeObject != null)
+								if (FindObjectOfType<VisualsController>().GreenCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile = tile;
@@ -567,7 +572,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Blue:
-								if (FindObjectOfType<VisualsController>().BlueCubeObject != null)
+								if (FindObjectOfType<VisualsController>().BlueCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().BlueCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().BlueCubeObject.ParentTile = tile;
@@ -579,7 +584,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Green:
-								if (FindObjectOfType<VisualsController>().GreenCubeObject != null)
+								if (FindObjectOfType<VisualsController>().GreenCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().GreenCubeObject.ParentTile = tile;
@@ -591,7 +596,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Pink:
-								if (FindObjectOfType<VisualsController>().PinkCubeObject != null)
+								if (FindObjectOfType<VisualsController>().PinkCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().PinkCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().PinkCubeObject.ParentTile = tile;
@@ -603,7 +608,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Yellow:
-								if (FindObjectOfType<VisualsController>().YellowCubeObject != null)
+								if (FindObjectOfType<VisualsController>().YellowCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().YellowCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().YellowCubeObject.ParentTile = tile;
@@ -615,7 +620,7 @@ public class BuildModeController_Builder : MonoBehaviour
 								}
 								break;
 							case ObjectColor.Red:
-								if (FindObjectOfType<VisualsController>().RedCubeObject != null)
+								if (FindObjectOfType<VisualsController>().RedCubeObject != null && tile.InstalledObject == null)
 								{
 									FindObjectOfType<VisualsController>().RedCubeObject.ParentTile.InstalledObject = null;
 									FindObjectOfType<VisualsController>().RedCubeObject.ParentTile = tile;
@@ -662,6 +667,15 @@ public class BuildModeController_Builder : MonoBehaviour
 			return;
 		}
 
+		// A partner that either tile had is unlinked, so that no tile keeps a one-sided link.
+		if(selectedTile.LinkedTeleportTile != null)
+		{
+			selectedTile.LinkedTeleportTile.LinkedTeleportTile = null;
+		}
+		if(tile.LinkedTeleportTile != null)
+		{
+			tile.LinkedTeleportTile.LinkedTeleportTile = null;
+		}
 		selectedTile.LinkedTeleportTile = tile;
 		tile.LinkedTeleportTile = selectedTile;
 		selectedTile = null;
@@ -707,7 +721,7 @@ public class BuildModeController_Builder : MonoBehaviour
 
 	/// <summary>
 	/// Empty text is skipped but other non-numeric text makes int.Parse throw. In relic-link mode
-	/// the relic's zone is written, otherwise selectedTile's DoorIndex.
+	/// the relic's zone is written, otherwise selectedTile's DoorIndex if a tile is selected.
 	/// </summary>
 	public void SaveDoorIndex()
 	{
@@ -718,7 +732,7 @@ public class BuildModeController_Builder : MonoBehaviour
 		}
 		else
 		{
-			if (doorIndexText.text != string.Empty)
+			if (doorIndexText.text != string.Empty && selectedTile != null)
 				selectedTile.DoorIndex = int.Parse(doorIndexText.text);
 		}
 	}
