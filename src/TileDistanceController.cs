@@ -396,9 +396,10 @@ public class TileDistanceController : MonoBehaviour
     {
         Tile returnTile = null;
         int randomIndex = 0;
-        // Needs at least one tile with no cubes on it, no installed object and a type other than
-        // Empty. Otherwise the loop keeps drawing. An empty list makes Random.Range(0, 0) return
-        // 0, and the index then throws.
+        // Draws until it finds a tile with no cubes on it, no installed object and a type other
+        // than Empty. With no such tile in the range, or an empty range, it returns null.
+        if (!cubeTileDistMap[cube].Exists(t => t.InstalledCubes.Count == 0 && t.InstalledObject == null && t.VisibleType != TileType.Empty))
+            return null;
         while (returnTile == null)
         {
             randomIndex = UnityEngine.Random.Range(0, cubeTileDistMap[cube].Count);
