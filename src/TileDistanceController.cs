@@ -206,9 +206,8 @@ public class TileDistanceController : MonoBehaviour
                 // if old tile no longer exists in new tile check if the tile belongs to another cube as well
                 for (int i = 0; i < cubeController.Cubes.Count; i++)
                 {
-                    // This lookup has no ContainsKey check, so every cube in Cubes must already
-                    // have an entry in the map.
-                    if (cubeTileDistMap[cubeController.Cubes[i]].Contains(t) && cube != cubeController.Cubes[i])
+                    // A cube with no entry (not yet arrived, or already taken away) holds no tiles.
+                    if (cubeTileDistMap.ContainsKey(cubeController.Cubes[i]) && cubeTileDistMap[cubeController.Cubes[i]].Contains(t) && cube != cubeController.Cubes[i])
                     {
                         tileInOtherCube = true;
                         break;

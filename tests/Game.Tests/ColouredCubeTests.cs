@@ -172,4 +172,13 @@ public class ColouredCubeTests
 		Assert.Equal(TileType.Normal, Play.Tile(200, 15).VisibleType);
 		Assert.Equal(TileType.Normal, Play.Tile(199, 16).VisibleType);
 	}
+
+	// F pressed while a helper falls into the hidden tile (203,15): the other helper goes too, and the fallen one is gone.
+	[Fact]
+	public void FWhileAHelperFallsTakesBothHelpersAway()
+	{
+		Game(new[] { "Blue", "Yellow" }, "RightArrow", "UpArrow");
+		Assert.Equal("", Play.Errors("Space", "wait 20", "RightArrow", "wait 30", "RightArrow", "wait 30", "RightArrow", "wait 3", "F", "wait 120"));
+		Assert.Same(Play.Cube, Assert.Single(CubeController.Instance.Cubes));
+	}
 }
