@@ -365,14 +365,14 @@ public class TileDistanceController : MonoBehaviour
     }
 
     /// <summary>
-    /// Loops over the map's count but indexes Cubes, so the first Count entries of Cubes must all
-    /// be keys in the map.
+    /// True when the range of any cube in Cubes holds the tile. A cube with no entry in the map
+    /// holds no tiles.
     /// </summary>
     public bool IsTileInMap(Tile tile)
     {
-        for (int i = 0; i < cubeTileDistMap.Count; i++)
+        for (int i = 0; i < cubeController.Cubes.Count; i++)
         {
-            if (cubeTileDistMap[cubeController.Cubes[i]].Contains(tile))
+            if (cubeTileDistMap.ContainsKey(cubeController.Cubes[i]) && cubeTileDistMap[cubeController.Cubes[i]].Contains(tile))
                 return true;
         }
 

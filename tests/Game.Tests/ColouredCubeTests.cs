@@ -181,4 +181,13 @@ public class ColouredCubeTests
 		Assert.Equal("", Play.Errors("Space", "wait 20", "RightArrow", "wait 30", "RightArrow", "wait 30", "RightArrow", "wait 3", "F", "wait 120"));
 		Assert.Same(Play.Cube, Assert.Single(CubeController.Instance.Cubes));
 	}
+
+	// A pulse hides its tiles while F is still taking Yellow away and Blue is placed.
+	[Fact]
+	public void APulseEndsCleanlyWhileFTakesAHelperAwayAndAnotherIsPlaced()
+	{
+		Game(new[] { "Blue", "Yellow" }, "RightArrow");
+		Assert.Equal("", Play.Errors("E", "wait 200", "F", "X", "wait 5", "UpArrow", "wait 300"));
+		Assert.Equal(2, CubeController.Instance.Cubes.Count);
+	}
 }
