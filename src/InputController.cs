@@ -329,10 +329,11 @@ public class InputController : MonoBehaviour {
                 return;
         }
         // A move the cube won't survive still goes ahead, ending in KillCube, as long as the
-        // neighbouring cubes allow it. Any green path is cleared and its budget reset to 5.
+        // neighbouring cubes allow it. Any green path is cleared and its budget reset to 5. A green
+        // cube's neighbour actions have already run in CheckGreenPath.
         if (!tileValidation.SurviveMove(cube, destTile))
         {
-            if (!CheckForNeighbourCubeActions(cube.CurrTile, destTile, cube.GetCurrentY(), inputValue, cube))
+            if (cube.CubeType != CubeType.Green && !CheckForNeighbourCubeActions(cube.CurrTile, destTile, cube.GetCurrentY(), inputValue, cube))
             {
                 currentCube.CanMove = true;
                 currentCube.Moving = false;
@@ -358,7 +359,7 @@ public class InputController : MonoBehaviour {
         {
             if (tileValidation.ValidMove(cube, destTile))
             {
-                if (!CheckForNeighbourCubeActions(cube.CurrTile, destTile, cube.GetCurrentY(), inputValue, cube))
+                if (cube.CubeType != CubeType.Green && !CheckForNeighbourCubeActions(cube.CurrTile, destTile, cube.GetCurrentY(), inputValue, cube))
                 {
                     Debug.Log("neighbour check returning false");
                     currentCube.CanMove = true;

@@ -150,6 +150,23 @@ public class ColouredCubeTests
 		Assert.Single(CubeController.Instance.Cubes);
 	}
 
+	// Green, placed at (200,14), rides onto the elevator (198,14) that Blue was placed on: Blue is pushed up one unit, not more.
+	[Fact]
+	public void AGreenCubeRidingOntoAnElevatorPushesTheCubeOnItUpOneUnit()
+	{
+		Game(new[] { "Blue", "Green" });
+		Play.Keys("DownArrow", "wait 30", "X", "wait 30", "RightArrow", "wait 60", "X", "wait 30", "S", "S", "S", "wait 30", "LeftArrow", "wait 60",
+			"UpArrow", "wait 30", "Space", "wait 20", "LeftArrow", "wait 30", "LeftArrow");
+		float top = 0;
+		for (int i = 0; i < 40; i++)
+		{
+			Play.Keys("wait 1");
+			top = System.Math.Max(top, CubeVisualsController.Instance.cubeMap[Of(CubeType.Blue)].transform.position.y);
+		}
+		Assert.Equal(2.5f, top);
+		At(Of(CubeType.Green), 198, 14, 1.5f);
+	}
+
 	[Fact]
 	public void FKillsEveryCubeButTheWhiteOneAndGivesControlToWhite()
 	{
