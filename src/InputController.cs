@@ -61,6 +61,10 @@ public class InputController : MonoBehaviour {
         if (Input.GetKeyDown(KeyCode.R))
         {
             CubeReturn.Instance.ReturnCube(currentCube, ZoneController.Instance.returnTilePositions[currentCube.ZoneIndex],false);
+            if (cbRPressed != null)
+            {
+                cbRPressed();
+            }
         }
 	}
 
