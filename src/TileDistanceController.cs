@@ -43,8 +43,10 @@ public class TileDistanceController : MonoBehaviour
 
     void Start()
     {            
-        // listen for when camera changes directions so we can update tiles
-        CameraController.Instance.RegisterCamDirectionChanged(OnCameraChangedDirection);
+        // listen for when camera changes directions so we can update tiles. A second copy, whose
+        // map is null, does not listen.
+        if (Instance == this)
+            CameraController.Instance.RegisterCamDirectionChanged(OnCameraChangedDirection);
     }
 
     // if a cube has reached destination calculate the tiles within distance
