@@ -43,8 +43,10 @@ public class TileDistanceController : MonoBehaviour
 
     void Start()
     {            
-        // listen for when camera changes directions so we can update tiles
-        CameraController.Instance.RegisterCamDirectionChanged(OnCameraChangedDirection);
+        // listen for when camera changes directions so we can update tiles. A second copy, whose
+        // map is null, does not listen.
+        if (Instance == this)
+            CameraController.Instance.RegisterCamDirectionChanged(OnCameraChangedDirection);
     }
 
     // if a cube has reached destination calculate the tiles within distance
@@ -206,9 +208,8 @@ public class TileDistanceController : MonoBehaviour
                 // if old tile no longer exists in new tile check if the tile belongs to another cube as well
                 for (int i = 0; i < cubeController.Cubes.Count; i++)
                 {
-                    // This lookup has no ContainsKey check, so every cube in Cubes must already
-                    // have an entry in the map.
-                    if (cubeTileDistMap[cubeController.Cubes[i]].Contains(t) && cube != cubeController.Cubes[i])
+                    // A cube with no entry (not yet arrived, or already taken away) holds no tiles.
+                    if (cubeTileDistMap.ContainsKey(cubeController.Cubes[i]) && cubeTileDistMap[cubeController.Cubes[i]].Contains(t) && cube != cubeController.Cubes[i])
                     {
                         tileInOtherCube = true;
                         break;
@@ -366,14 +367,14 @@ public class TileDistanceController : MonoBehaviour
     }
 
     /// <summary>
-    /// Loops over the map's count but indexes Cubes, so the first Count entries of Cubes must all
-    /// be keys in the map.
+    /// True when the range of any cube in Cubes holds the tile. A cube with no entry in the map
+    /// holds no tiles.
     /// </summary>
     public bool IsTileInMap(Tile tile)
     {
-        for (int i = 0; i < cubeTileDistMap.Count; i++)
+        for (int i = 0; i < cubeController.Cubes.Count; i++)
         {
-            if (cubeTileDistMap[cubeController.Cubes[i]].Contains(tile))
+            if (cubeTileDistMap.ContainsKey(cubeController.Cubes[i]) && cubeTileDistMap[cubeController.Cubes[i]].Contains(tile))
                 return true;
         }
 
@@ -396,9 +397,10 @@ public class TileDistanceController : MonoBehaviour
     {
         Tile returnTile = null;
         int randomIndex = 0;
-        // Needs at least one tile with no cubes on it, no installed object and a type other than
-        // Empty. Otherwise the loop keeps drawing. An empty list makes Random.Range(0, 0) return
-        // 0, and the index then throws.
+        // Draws until it finds a tile with no cubes on it, no installed object and a type other
+        // than Empty. With no such tile in the range, or an empty range, it returns null.
+        if (!cubeTileDistMap[cube].Exists(t => t.InstalledCubes.Count == 0 && t.InstalledObject == null && t.VisibleType != TileType.Empty))
+            return null;
         while (returnTile == null)
         {
             randomIndex = UnityEngine.Random.Range(0, cubeTileDistMap[cube].Count);

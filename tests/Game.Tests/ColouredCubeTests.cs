@@ -150,6 +150,23 @@ public class ColouredCubeTests
 		Assert.Single(CubeController.Instance.Cubes);
 	}
 
+	// Green, placed at (200,14), rides onto the elevator (198,14) that Blue was placed on: Blue is pushed up one unit, not more.
+	[Fact]
+	public void AGreenCubeRidingOntoAnElevatorPushesTheCubeOnItUpOneUnit()
+	{
+		Game(new[] { "Blue", "Green" });
+		Play.Keys("DownArrow", "wait 30", "X", "wait 30", "RightArrow", "wait 60", "X", "wait 30", "S", "S", "S", "wait 30", "LeftArrow", "wait 60",
+			"UpArrow", "wait 30", "Space", "wait 20", "LeftArrow", "wait 30", "LeftArrow");
+		float top = 0;
+		for (int i = 0; i < 40; i++)
+		{
+			Play.Keys("wait 1");
+			top = System.Math.Max(top, CubeVisualsController.Instance.cubeMap[Of(CubeType.Blue)].transform.position.y);
+		}
+		Assert.Equal(2.5f, top);
+		At(Of(CubeType.Green), 198, 14, 1.5f);
+	}
+
 	[Fact]
 	public void FKillsEveryCubeButTheWhiteOneAndGivesControlToWhite()
 	{
@@ -171,5 +188,23 @@ public class ColouredCubeTests
 		Assert.Same(Play.Cube, Assert.Single(CubeController.Instance.Cubes));
 		Assert.Equal(TileType.Normal, Play.Tile(200, 15).VisibleType);
 		Assert.Equal(TileType.Normal, Play.Tile(199, 16).VisibleType);
+	}
+
+	// F pressed while a helper falls into the hidden tile (203,15): the other helper goes too, and the fallen one is gone.
+	[Fact]
+	public void FWhileAHelperFallsTakesBothHelpersAway()
+	{
+		Game(new[] { "Blue", "Yellow" }, "RightArrow", "UpArrow");
+		Assert.Equal("", Play.Errors("Space", "wait 20", "RightArrow", "wait 30", "RightArrow", "wait 30", "RightArrow", "wait 3", "F", "wait 120"));
+		Assert.Same(Play.Cube, Assert.Single(CubeController.Instance.Cubes));
+	}
+
+	// A pulse hides its tiles while F is still taking Yellow away and Blue is placed.
+	[Fact]
+	public void APulseEndsCleanlyWhileFTakesAHelperAwayAndAnotherIsPlaced()
+	{
+		Game(new[] { "Blue", "Yellow" }, "RightArrow");
+		Assert.Equal("", Play.Errors("E", "wait 200", "F", "X", "wait 5", "UpArrow", "wait 300"));
+		Assert.Equal(2, CubeController.Instance.Cubes.Count);
 	}
 }
