@@ -96,8 +96,12 @@ public class LevelTests
 		InstalledObject pickup = read.GetTileAt(1, 4).InstalledObject;
 		Assert.Equal(new object[] { "Cube", "Green", read.GetTileAt(1, 4) }, new object[] { pickup.ObjectType, pickup.ObjectColor, pickup.ParentTile });
 
-		// The child was re-registered with its read-back button: pressing raises it, releasing lowers it.
+		// The child was re-registered with its read-back button: pressing raises it, releasing lowers it,
+		// with a ButtonCancel listening to the button too.
 		Tile child = read.GetTileAt(0, 3);
+		ButtonCancel cancel = new GameObject("Button Cancel").AddComponent<ButtonCancel>();
+		Driver.Step(1);
+		cancel.AddButtonListener(read.GetTileAt(3, 0));
 		read.GetTileAt(3, 0).ButtonActive = true;
 		Assert.True(child.ParentButtonActive);
 		read.GetTileAt(3, 0).ButtonActive = false;
