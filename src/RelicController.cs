@@ -139,6 +139,7 @@ public class RelicController : MonoBehaviour
                     orbController.followingRelics.Remove(thisRelic);
                     StartCoroutine(CompleteRelic(VisualsController.Instance.installedObjectMap[neighbours[i].InstalledObject].transform));
                     follow = false;
+                    return;
                 }
             }
         }

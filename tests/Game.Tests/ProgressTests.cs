@@ -91,10 +91,12 @@ public class ProgressTests
 	}
 
 	// A game resumed in zone 7 with the four colours: each in turn is placed north of the white cube and steps onto its relic, beside its cage.
+	// Yellow's relic tile also has an empty cage south of it, which stays empty.
 	[Fact]
 	public void CagingZone7sFourRelicsLeadsIntoZone8sLesson()
 	{
 		ResumeZone7();
+		InstalledObject cage = LevelController.Instance.Level.PlaceInstalledObject("Relic", Play.Tile(203, 228), "Pink", 7, "Cage");
 		foreach (var (colour, side) in new[] { (CubeType.Blue, "RightArrow"), (CubeType.Green, "LeftArrow"), (CubeType.Yellow, "RightArrow"), (CubeType.Pink, "LeftArrow") })
 		{
 			Go("X");
@@ -107,6 +109,7 @@ public class ProgressTests
 			Go("DownArrow");
 		}
 		Play.Keys("wait 300");
+		Assert.Equal(RelicType.Cage, cage.relicType);
 		Assert.Equal(8, Prefs.GetInt("Current_Zone"));
 		Assert.Same(Play.Tile(202, 247), Play.Cube.CurrTile);
 		Go("UpArrow", 9);
