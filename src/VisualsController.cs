@@ -258,7 +258,7 @@ public class VisualsController : MonoBehaviour
 		go.transform.position = new Vector3(
 			obj.ParentTile.X, obj.ParentTile.GetTileMaxHeight()  + 0.5f, obj.ParentTile.Z);
 
-		if (obj.ObjectType != "Start" || obj.ObjectType != "Relic")
+		if (obj.ObjectType != "Start" && obj.ObjectType != "Relic")
 		{
 			go.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 		}

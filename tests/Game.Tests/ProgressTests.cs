@@ -59,6 +59,8 @@ public class ProgressTests
 	public void TheGreenRelicFollowsIntoItsCageAndTheWhiteCubeGoesToZone2()
 	{
 		ToZone1();
+		// The relic is drawn at full size.
+		Assert.Equal(Vector3.one, VisualsController.Instance.installedObjectMap[Play.Tile(203, 62).InstalledObject].transform.localScale);
 		Go("LeftArrow", 13);
 		Go("UpArrow");
 		Assert.Contains("green", Story());
