@@ -61,8 +61,8 @@ public class PersoClient : MonoBehaviour
         if (cube == currentCube)
             m_StatsAndAchievements.AddDistanceTraveled(1);
 
-        // This checks the controlled cube's tile, whichever cube arrived.
-        if (currentCube.CurrTile.VisibleType == TileType.Button)
+        // Only the controlled cube's arrivals on a button count a press.
+        if (cube == currentCube && currentCube.CurrTile.VisibleType == TileType.Button)
             m_StatsAndAchievements.RegisterButtonPressed();
     }
 

@@ -30,6 +30,17 @@ public class SteamAndAudioTests
 		Assert.True(saved.GetProperty("achievements").GetProperty("ACH_TRAVEL_100_TILES").GetBoolean());
 	}
 
+	// The white cube on the button (196,17) with Blue, then Blue placed beside it: one press, none for Blue's arrival.
+	[Fact]
+	public void AnotherCubesArrivalIsNoButtonPress()
+	{
+		Play.NewGame();
+		Moves("Right Right Up Up Left Left Left Left Left");
+		Play.Keys("X", "wait 30", "S", "wait 30", "RightArrow", "wait 60");
+		Assert.Equal(1, Play.Stat("CubesPlaced"));
+		Assert.Equal(1, Play.Stat("ButtonsPressed"));
+	}
+
 	[Fact]
 	public void TheSteamOverlayPausesTimeUntilItCloses()
 	{
