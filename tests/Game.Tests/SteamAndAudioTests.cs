@@ -66,6 +66,17 @@ public class SteamAndAudioTests
 		Assert.Equal(50, Play.Stat("MaxTilesTraveled"));
 	}
 
+	// The white cube on the button (196,17) with Blue, then Blue placed beside it: one press, none for Blue's arrival.
+	[Fact]
+	public void AnotherCubesArrivalIsNoButtonPress()
+	{
+		Play.NewGame();
+		Moves("Right Right Up Up Left Left Left Left Left");
+		Play.Keys("X", "wait 30", "S", "wait 30", "RightArrow", "wait 60");
+		Assert.Equal(1, Play.Stat("CubesPlaced"));
+		Assert.Equal(1, Play.Stat("ButtonsPressed"));
+	}
+
 	[Fact]
 	public void TheSteamOverlayPausesTimeUntilItCloses()
 	{
