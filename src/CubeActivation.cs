@@ -203,12 +203,15 @@ public class CubeActivation : MonoBehaviour {
 
     /// <summary>
     /// Flies a helper out while it grows to 0.75 scale. Each arrival turns on slot following and
-    /// clears cubesMoving, which unblocks PlaceNewCube.
+    /// clears cubesMoving, which unblocks PlaceNewCube. A helper placed or recalled on the way has
+    /// left gos, and its flight ends there.
     /// </summary>
     private IEnumerator MoveCube(GameObject go, Vector3 pos) {
         Vector3 newScale = new Vector3(0.75f, 0.75f, 0.75f);
 
         while (go.transform.position != pos) {
+            if (!gos.Contains(go)) { yield break; }
+
             go.transform.position = Vector3.MoveTowards(go.transform.position, pos, 10.0f * Time.deltaTime);
             go.transform.localScale = Vector3.MoveTowards(go.transform.localScale, newScale, 15.0f * Time.deltaTime);
             

@@ -45,6 +45,9 @@ public class ColouredCubeTests
 	public void XOffersTheCollectedColoursSTurnsThemAnArrowPlacesOneXTakesThemBack()
 	{
 		Game(new[] { "Blue", "Yellow" });
+		// Taken back before they reach their tiles, they still go back in.
+		Play.Keys("X", "X", "wait 30");
+		Assert.Null(GameObject.Find("Blue"));
 		Play.Keys("X", "wait 30");
 		Assert.Equal(new Vector3(199, .5f, 16), GameObject.Find("Blue").transform.position);
 		Assert.Equal(new Vector3(200, .5f, 15), GameObject.Find("Yellow").transform.position);
@@ -58,6 +61,16 @@ public class ColouredCubeTests
 		Play.Keys("X", "wait 30");
 		Assert.Null(GameObject.Find("Blue"));
 		Assert.Equal(new Vector3(199, .5f, 16), GameObject.Find("Yellow").transform.position);
+	}
+
+	// Green placed east; then Yellow, flying out to the higher slot on top of it, is placed before it gets there.
+	[Fact]
+	public void AHelperPlacedBeforeItReachesItsSlotLeavesNoErrors()
+	{
+		Game(new[] { "Blue", "Green", "Yellow" }, "RightArrow");
+		Assert.Equal("", Play.Errors("X", "wait 5", "RightArrow", "wait 60"));
+		Assert.Equal(3, CubeController.Instance.Cubes.Count);
+		Assert.Null(GameObject.Find("Blue"));
 	}
 
 	// The white cube goes to (202,16): (203,16) east of it is a hole (Empty), (203,15) south-east is Hidden.
