@@ -12,7 +12,6 @@ public class CubeReturn : MonoBehaviour
 
     // Other variables.
     Vector3 pos;
-    bool followTile;
 
     /// <summary>
     /// While false, ReturnCube calls are ignored.
@@ -81,8 +80,8 @@ public class CubeReturn : MonoBehaviour
         CubeVisualsController.Instance.SetCubeVisualPosition(cube, new Vector3(destTile.X, CubeNeighbours.Instance.GetAbsoluteSpawnHeight(destTile), destTile.Z));
         scale = Vector3.zero;
         pos = new Vector3(destTile.X, destTile.VisibleY + 0.5f, destTile.Z);
-        followTile = true;
-        StartCoroutine(CubeVisualPosition(cube));
+        IEnumerator followTile = CubeVisualPosition(cube, pos);
+        StartCoroutine(followTile);
 
         cube.DestTile = destTile;
 
@@ -90,14 +89,14 @@ public class CubeReturn : MonoBehaviour
 
         AudioController.Instance.PlayOutClip(cube);
         // Only scale grows here. The height is left to CubeVisualPosition until followTile is
-        // cleared.
+        // stopped.
         while (scale.x != 1.0f)
         {
             scale = Vector3.MoveTowards(scale, Vector3.one, 10.0f * Time.deltaTime);
             CubeVisualsController.Instance.SetCubeVisualScale(cube, scale);
             yield return null;
         }
-        followTile = false;
+        StopCoroutine(followTile);
 
         if (destroyCubes)
         {
@@ -117,9 +116,10 @@ public class CubeReturn : MonoBehaviour
         Introduction.Instance.AllowCubeMovement = true;
     }
 
-    IEnumerator CubeVisualPosition(Cube cube)
+    /// <summary> Each return follows with its own pos. </summary>
+    IEnumerator CubeVisualPosition(Cube cube, Vector3 pos)
     {
-        while (followTile)
+        while (true)
         {
             // A missing tile object puts the cube at -0.5.
             if (VisualsController.Instance.tileGameObjectMap[cube.DestTile] == null)

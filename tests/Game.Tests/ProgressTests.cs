@@ -129,6 +129,20 @@ public class ProgressTests
 		Assert.Same(Play.Tile(202, 247), Play.Cube.CurrTile);
 	}
 
+	// The white cube, walked down into zone 6, and the Blue cube placed north of it in zone 7 are returned one after the other.
+	[Fact]
+	public void TwoCubesReturnedTogetherEachReappearOnTheirOwnZonesTile()
+	{
+		ResumeZone7();
+		Cube white = Play.Cube;
+		Go("X");
+		Go("UpArrow");
+		Go("DownArrow", 8);
+		Play.Keys("R", "wait 5", "Space", "wait 5", "R", "wait 120");
+		Assert.Equal(new Vector3(202, .5f, 201), CubeVisualsController.Instance.cubeMap[white].transform.position);
+		Assert.Equal(new Vector3(202, .5f, 230), CubeVisualsController.Instance.cubeMap[Play.Cube].transform.position);
+	}
+
 	[Fact]
 	public void SpaceShowsTheZoneStoryOverTheCubePieceByPiece()
 	{
