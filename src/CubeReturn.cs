@@ -76,10 +76,10 @@ public class CubeReturn : MonoBehaviour
         }
 
         // The cube is first placed above any cube already on the destination. The follow loop then
-        // sets its height from the tile object.
+        // keeps it at that height over the tile object.
         CubeVisualsController.Instance.SetCubeVisualPosition(cube, new Vector3(destTile.X, CubeNeighbours.Instance.GetAbsoluteSpawnHeight(destTile), destTile.Z));
         scale = Vector3.zero;
-        pos = new Vector3(destTile.X, destTile.VisibleY + 0.5f, destTile.Z);
+        pos = new Vector3(destTile.X, CubeNeighbours.Instance.GetAbsoluteSpawnHeight(destTile) - destTile.VisibleY, destTile.Z);
         IEnumerator followTile = CubeVisualPosition(cube, pos);
         StartCoroutine(followTile);
 
@@ -116,9 +116,10 @@ public class CubeReturn : MonoBehaviour
         Introduction.Instance.AllowCubeMovement = true;
     }
 
-    /// <summary> Each return follows with its own pos. </summary>
+    /// <summary> pos.y is the cube's height over the tile's surface; each return follows with its own. </summary>
     IEnumerator CubeVisualPosition(Cube cube, Vector3 pos)
     {
+        float height = pos.y;
         while (true)
         {
             // A missing tile object puts the cube at -0.5.
@@ -128,7 +129,7 @@ public class CubeReturn : MonoBehaviour
             }
             else
             {
-                pos.y = VisualsController.Instance.tileGameObjectMap[cube.DestTile].transform.position.y + 0.5f;
+                pos.y = VisualsController.Instance.tileGameObjectMap[cube.DestTile].transform.position.y + height;
             }
 
             CubeVisualsController.Instance.SetCubeVisualPosition(cube, pos);

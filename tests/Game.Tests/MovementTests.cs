@@ -177,5 +177,9 @@ public class MovementTests
 		At(198, 274, 2.5f);
 		Play.Keys("R", "wait 120");
 		At(202, 274, 0.5f);
+		// The Blue cube, placed to the right and moved up, is returned onto the white cube and stands on it.
+		Go("X", "S", "RightArrow", "Space", "UpArrow");
+		Play.Keys("R", "wait 120");
+		At(202, 274, 1.5f);
 	}
 }
