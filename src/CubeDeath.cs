@@ -103,6 +103,7 @@ public class CubeDeath : MonoBehaviour {
                 case CubeType.Green: CubeController.Instance.CanUseCubeType[1] = true; CubeController.Instance.CubeActive[1] = false; break;
                 case CubeType.Yellow: CubeController.Instance.CanUseCubeType[2] = true; CubeController.Instance.CubeActive[2] = false; break;
                 case CubeType.Pink: CubeController.Instance.CanUseCubeType[3] = true; CubeController.Instance.CubeActive[3] = false; break;
+                case CubeType.Red: CubeController.Instance.CanUseCubeType[4] = true; CubeController.Instance.CubeActive[4] = false; break;
             }
         }
 
