@@ -197,7 +197,7 @@ public class Cube : IXmlSerializable {
 	 //Vertical movement - Moving up and down a cliff
 	void MoveVertical(float deltaTime){
         //fall quicker than you travel
-		Speed = 9f;
+		if(!cubePushVertical) Speed = 9f;
 		// The vertical progress rate depends on the drop. Falling 2 units at speed 9 with
 		// deltaTime 0.02 adds 0.09 per frame.
 		float distance = Mathf.Abs((GetCurrentY()) - (GetDestY(null)));
