@@ -12,7 +12,6 @@ public class CubeReturn : MonoBehaviour
 
     // Other variables.
     Vector3 pos;
-    bool followTile;
 
     /// <summary>
     /// While false, ReturnCube calls are ignored.
@@ -77,12 +76,12 @@ public class CubeReturn : MonoBehaviour
         }
 
         // The cube is first placed above any cube already on the destination. The follow loop then
-        // sets its height from the tile object.
+        // keeps it at that height over the tile object.
         CubeVisualsController.Instance.SetCubeVisualPosition(cube, new Vector3(destTile.X, CubeNeighbours.Instance.GetAbsoluteSpawnHeight(destTile), destTile.Z));
         scale = Vector3.zero;
-        pos = new Vector3(destTile.X, destTile.VisibleY + 0.5f, destTile.Z);
-        followTile = true;
-        StartCoroutine(CubeVisualPosition(cube));
+        pos = new Vector3(destTile.X, CubeNeighbours.Instance.GetAbsoluteSpawnHeight(destTile) - destTile.VisibleY, destTile.Z);
+        IEnumerator followTile = CubeVisualPosition(cube, pos);
+        StartCoroutine(followTile);
 
         cube.DestTile = destTile;
 
@@ -90,14 +89,14 @@ public class CubeReturn : MonoBehaviour
 
         AudioController.Instance.PlayOutClip(cube);
         // Only scale grows here. The height is left to CubeVisualPosition until followTile is
-        // cleared.
+        // stopped.
         while (scale.x != 1.0f)
         {
             scale = Vector3.MoveTowards(scale, Vector3.one, 10.0f * Time.deltaTime);
             CubeVisualsController.Instance.SetCubeVisualScale(cube, scale);
             yield return null;
         }
-        followTile = false;
+        StopCoroutine(followTile);
 
         if (destroyCubes)
         {
@@ -117,9 +116,11 @@ public class CubeReturn : MonoBehaviour
         Introduction.Instance.AllowCubeMovement = true;
     }
 
-    IEnumerator CubeVisualPosition(Cube cube)
+    /// <summary> pos.y is the cube's height over the tile's surface; each return follows with its own. </summary>
+    IEnumerator CubeVisualPosition(Cube cube, Vector3 pos)
     {
-        while (followTile)
+        float height = pos.y;
+        while (true)
         {
             // A missing tile object puts the cube at -0.5.
             if (VisualsController.Instance.tileGameObjectMap[cube.DestTile] == null)
@@ -128,7 +129,7 @@ public class CubeReturn : MonoBehaviour
             }
             else
             {
-                pos.y = VisualsController.Instance.tileGameObjectMap[cube.DestTile].transform.position.y + 0.5f;
+                pos.y = VisualsController.Instance.tileGameObjectMap[cube.DestTile].transform.position.y + height;
             }
 
             CubeVisualsController.Instance.SetCubeVisualPosition(cube, pos);
