@@ -52,7 +52,10 @@ public class CubeSwap : MonoBehaviour {
     //      - UIButtons.OnClick()
     public void StartCubeSelectForSwap() {
         if (cubeIsYellow) {
-            CancelCountdown(currentCube);
+            // While the two cubes are still teleporting there is no countdown to cancel yet.
+            if (!currentCube.Teleporting) {
+                CancelCountdown(currentCube);
+            }
             return;
         }
 

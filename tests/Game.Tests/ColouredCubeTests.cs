@@ -108,6 +108,19 @@ public class ColouredCubeTests
 		At(Of(CubeType.Pink), 200, 15);
 	}
 
+	// X while the two cubes still teleport waits for the countdown, which a later X cancels.
+	[Fact]
+	public void XWhileTheSwapTeleportsIsIgnoredAndXInTheCountdownCancelsIt()
+	{
+		FourCubes();
+		Play.Keys("Space", "wait 20", "X", "wait 5", "Return", "wait 5");
+		Assert.Equal("", Play.Errors("X", "wait 60"));
+		At(Play.Cube, 199, 16);
+		Assert.Equal(CubeType.Blue, Play.Cube.CubeType);
+		Play.Keys("X", "wait 5");
+		Assert.Equal(CubeType.Yellow, Play.Cube.CubeType);
+	}
+
 	[Fact]
 	public void WithOnlyTheWhiteAndYellowCubesOutXSAndEnterSwapThem()
 	{
