@@ -76,7 +76,9 @@ public class CubeSwap : MonoBehaviour {
     //      - UIButtons.OnClick()
     //      - CubeController.Deselect()
     public void AbortCubeSwap() {
-        TurnOffEmission(swapCubeInFocus);
+        if (swapCubeInFocus != null) {
+            TurnOffEmission(swapCubeInFocus);
+        }
         TurnOnEmission(currentCube);
         CameraController.Instance.SwapActive = false;
 
@@ -278,6 +280,8 @@ public class CubeSwap : MonoBehaviour {
         ringCanvas.transform.SetParent(null);
 
         StopCoroutine("Countdown");
+        // A selection still running ends with it, since no cube is left in focus.
+        CameraController.Instance.SwapActive = false;
         cube.CubeType = CubeType.Yellow;
         CubeVisualsController.Instance.cubeMap[cube].GetComponent<MeshRenderer>().material = Resources.Load<Material>("Materials/Cube/Material_Cube_Yellow");
         GameObject.Find("Orb").GetComponent<Light>().color = orbColors[3];

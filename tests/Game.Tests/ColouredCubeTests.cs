@@ -121,6 +121,17 @@ public class ColouredCubeTests
 		Assert.Equal(CubeType.Yellow, Play.Cube.CubeType);
 	}
 
+	// F while a swap target is being chosen gives control to white and ends the choice, so X offers white's helpers.
+	[Fact]
+	public void FWhileChoosingASwapTargetEndsTheChoice()
+	{
+		FourCubes();
+		Play.Keys("Space", "wait 20", "X", "wait 5");
+		Assert.Equal("", Play.Errors("F", "wait 60", "X", "wait 30"));
+		Assert.False(CameraController.Instance.SwapActive);
+		Assert.True(CubeActivation.Instance.CubesOut);
+	}
+
 	[Fact]
 	public void WithOnlyTheWhiteAndYellowCubesOutXSAndEnterSwapThem()
 	{
