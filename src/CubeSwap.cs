@@ -59,7 +59,8 @@ public class CubeSwap : MonoBehaviour {
             return;
         }
 
-        if (activeCubes.Count < 2) {
+        // Yellow and None cubes cannot be swap targets, so the start is refused when no other cube is out.
+        if (activeCubes.Count < 2 || activeCubes.TrueForAll(c => c.CubeType == CubeType.Yellow || c.CubeType == CubeType.None)) {
             return;
         }
         // The search in FocusNextCube starts from the current cube, so the first candidate is the
