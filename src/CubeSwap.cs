@@ -328,6 +328,8 @@ public class CubeSwap : MonoBehaviour {
             else {
                 cubeGO.GetComponent<MeshRenderer>().material = otherMat;
                 TurnOnEmission(cube);
+                // Later steps reuse this renderer's own copy instead of cloning a new one each time.
+                otherMat = cubeGO.GetComponent<MeshRenderer>().material;
                 isYellow = true;
             }
             time -= time / 5f;
@@ -349,7 +351,7 @@ public class CubeSwap : MonoBehaviour {
         cubeIsYellow = false;
         cube.CubeType = CubeType.Yellow;
         cubeGO.GetComponent<MeshRenderer>().material = yellowMat;
-        TurnOnEmission(currentCube);
+        TurnOnEmission(cube);
         orbLight.color = yellowLight;
         swapCubeInFocus = null;
         CameraController.Instance.TriggerTileCheckWithCameraCB();
