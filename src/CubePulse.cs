@@ -87,33 +87,29 @@ public class CubePulse : MonoBehaviour
         // Only the first ring entries are used, so ring must not exceed the list length.
         for (int i = 0; i < ring; i++)
         {
-            for (int j = 0; j < CubeController.Instance.Cubes.Count; j++)
+            // A tile is changed and added once, and only when no cube stands on it.
+            if (!CubeController.Instance.Cubes.Exists(c => c.X == xValues[i] && c.Z == zValues[i]))
             {
-                // This check runs once per cube, so a tile is changed and added once for each cube
-                // not standing on it.
-                if (CubeController.Instance.Cubes[j].X != xValues[i] || CubeController.Instance.Cubes[j].Z != zValues[i])
+                if (level.GetTileAt(xValues[i], zValues[i]) != null)
                 {
-                    if (level.GetTileAt(xValues[i], zValues[i]) != null)
+                    Tile tile = level.GetTileAt(xValues[i], zValues[i]);
+                    // Zones 99 and 100 are skipped. So is any zone other than the current zone
+                    // or the one after it.
+                    if (tile.ZoneIndex == 99 || tile.ZoneIndex == 100 || tile.ZoneIndex > Prefs.GetInt("Current_Zone") + 1 || tile.ZoneIndex < Prefs.GetInt("Current_Zone")) continue;
+
+                    // An active parent button decides the tile's type and height. Otherwise
+                    // the current camera direction's entries do.
+                    if (tile.ParentButtonActive)
                     {
-                        Tile tile = level.GetTileAt(xValues[i], zValues[i]);
-                        // Zones 99 and 100 are skipped. So is any zone other than the current zone
-                        // or the one after it.
-                        if (tile.ZoneIndex == 99 || tile.ZoneIndex == 100 || tile.ZoneIndex > Prefs.GetInt("Current_Zone") + 1 || tile.ZoneIndex < Prefs.GetInt("Current_Zone")) continue;
-
-                        // An active parent button decides the tile's type and height. Otherwise
-                        // the current camera direction's entries do.
-                        if (tile.ParentButtonActive)
-                        {
-                            tile.ChangeTileTypeOrHeight(tile.ParentButtonType, tile.ParentButtonY);
-                        }
-                        else
-                        {
-                            tile.ChangeTileTypeOrHeight(tile.TileDirectionTypes[(int)CameraController.Instance.CamDirection], tile.TileDirectionY[(int)CameraController.Instance.CamDirection]);
-                        }
-
-                        tiles.Add(tile);
+                        tile.ChangeTileTypeOrHeight(tile.ParentButtonType, tile.ParentButtonY);
                     }
-                }            
+                    else
+                    {
+                        tile.ChangeTileTypeOrHeight(tile.TileDirectionTypes[(int)CameraController.Instance.CamDirection], tile.TileDirectionY[(int)CameraController.Instance.CamDirection]);
+                    }
+
+                    tiles.Add(tile);
+                }
             }
         }
         StartCoroutine(RevertTiles(tiles));
