@@ -389,6 +389,7 @@ public class CubeVisualsController : MonoBehaviour
         {
             cubeMap[cube].transform.position = Vector3.MoveTowards(cubeMap[cube].transform.position, 
                 new Vector3(cube.X, pos.y, cube.Z), 4 * Time.deltaTime);
+            bounceY = cubeMap[cube].transform.position.y;
            yield return null; 
         }
 
@@ -397,6 +398,7 @@ public class CubeVisualsController : MonoBehaviour
         {
             cubeMap[cube].transform.position = Vector3.MoveTowards(cubeMap[cube].transform.position,
                 new Vector3(cube.X, pos.y, cube.Z), 6 * Time.deltaTime);
+            bounceY = cubeMap[cube].transform.position.y;
             yield return null;
         }
 
@@ -405,6 +407,7 @@ public class CubeVisualsController : MonoBehaviour
         {
             cubeMap[cube].transform.position = Vector3.MoveTowards(cubeMap[cube].transform.position,
                 new Vector3(cube.X, pos.y, cube.Z), 4 * Time.deltaTime);
+            bounceY = cubeMap[cube].transform.position.y;
             yield return null;
         }
         bounce = false;
