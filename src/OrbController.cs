@@ -159,7 +159,7 @@ public class OrbController : MonoBehaviour
     {
         ParticleSystem ps = GetComponent<ParticleSystem>();
         ParticleSystem.MainModule main = ps.main;
-        main.startColor = orbColors[(int)currentCube.CubeType];
+        main.startColor = orbColors[0];
         GetComponent<Light>().color = orbColors[0];
     }
 }
