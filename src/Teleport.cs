@@ -53,7 +53,8 @@ public class Teleport : MonoBehaviour {
 
 
 	public void AbortTeleport () {
-		TurnOffEmission (teleportCubeInFocus);
+		if (teleportCubeInFocus != null)
+			TurnOffEmission (teleportCubeInFocus);
 		CameraController.Instance.TeleportActive = false;
 		currentCube.Moving = false;
 		if (teleportCubeInFocus != null)
