@@ -52,11 +52,15 @@ public class CubeSwap : MonoBehaviour {
     //      - UIButtons.OnClick()
     public void StartCubeSelectForSwap() {
         if (cubeIsYellow) {
-            CancelCountdown(currentCube);
+            // While the two cubes are still teleporting there is no countdown to cancel yet.
+            if (!currentCube.Teleporting) {
+                CancelCountdown(currentCube);
+            }
             return;
         }
 
-        if (activeCubes.Count < 2) {
+        // Yellow and None cubes cannot be swap targets, so the start is refused when no other cube is out.
+        if (activeCubes.Count < 2 || activeCubes.TrueForAll(c => c.CubeType == CubeType.Yellow || c.CubeType == CubeType.None)) {
             return;
         }
         // The search in FocusNextCube starts from the current cube, so the first candidate is the
@@ -73,7 +77,9 @@ public class CubeSwap : MonoBehaviour {
     //      - UIButtons.OnClick()
     //      - CubeController.Deselect()
     public void AbortCubeSwap() {
-        TurnOffEmission(swapCubeInFocus);
+        if (swapCubeInFocus != null) {
+            TurnOffEmission(swapCubeInFocus);
+        }
         TurnOnEmission(currentCube);
         CameraController.Instance.SwapActive = false;
 
@@ -275,6 +281,8 @@ public class CubeSwap : MonoBehaviour {
         ringCanvas.transform.SetParent(null);
 
         StopCoroutine("Countdown");
+        // A selection still running ends with it, since no cube is left in focus.
+        CameraController.Instance.SwapActive = false;
         cube.CubeType = CubeType.Yellow;
         CubeVisualsController.Instance.cubeMap[cube].GetComponent<MeshRenderer>().material = Resources.Load<Material>("Materials/Cube/Material_Cube_Yellow");
         GameObject.Find("Orb").GetComponent<Light>().color = orbColors[3];
@@ -320,6 +328,8 @@ public class CubeSwap : MonoBehaviour {
             else {
                 cubeGO.GetComponent<MeshRenderer>().material = otherMat;
                 TurnOnEmission(cube);
+                // Later steps reuse this renderer's own copy instead of cloning a new one each time.
+                otherMat = cubeGO.GetComponent<MeshRenderer>().material;
                 isYellow = true;
             }
             time -= time / 5f;
@@ -341,7 +351,7 @@ public class CubeSwap : MonoBehaviour {
         cubeIsYellow = false;
         cube.CubeType = CubeType.Yellow;
         cubeGO.GetComponent<MeshRenderer>().material = yellowMat;
-        TurnOnEmission(currentCube);
+        TurnOnEmission(cube);
         orbLight.color = yellowLight;
         swapCubeInFocus = null;
         CameraController.Instance.TriggerTileCheckWithCameraCB();

@@ -121,6 +121,30 @@ public class ColouredCubeTests
 		At(Of(CubeType.Pink), 200, 15);
 	}
 
+	// X while the two cubes still teleport waits for the countdown, which a later X cancels.
+	[Fact]
+	public void XWhileTheSwapTeleportsIsIgnoredAndXInTheCountdownCancelsIt()
+	{
+		FourCubes();
+		Play.Keys("Space", "wait 20", "X", "wait 5", "Return", "wait 5");
+		Assert.Equal("", Play.Errors("X", "wait 60"));
+		At(Play.Cube, 199, 16);
+		Assert.Equal(CubeType.Blue, Play.Cube.CubeType);
+		Play.Keys("X", "wait 5");
+		Assert.Equal(CubeType.Yellow, Play.Cube.CubeType);
+	}
+
+	// F while a swap target is being chosen gives control to white and ends the choice, so X offers white's helpers.
+	[Fact]
+	public void FWhileChoosingASwapTargetEndsTheChoice()
+	{
+		FourCubes();
+		Play.Keys("Space", "wait 20", "X", "wait 5");
+		Assert.Equal("", Play.Errors("F", "wait 60", "X", "wait 30"));
+		Assert.False(CameraController.Instance.SwapActive);
+		Assert.True(CubeActivation.Instance.CubesOut);
+	}
+
 	[Fact]
 	public void WithOnlyTheWhiteAndYellowCubesOutXSAndEnterSwapThem()
 	{
