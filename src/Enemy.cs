@@ -831,12 +831,13 @@ public class Enemy : MonoBehaviour
             t = tiles[Random.Range(0, tiles.Length)];
             runningDir = new Vector3(t.X, transform.position.y, t.Z) - transform.position;
 
-            // A blocked tile restarts the coroutine with a new random direction, and t is cleared
-            // so this run does nothing more.
+            // A blocked tile restarts the coroutine with a new random direction a frame later, and t
+            // is cleared so this run does nothing more.
             if (t.InstalledCubes.Count > 0 || t.InstalledObject != null)
             {
                 t = null;
                 runningDir = Vector3.zero;
+                yield return null;
                 StartCoroutine(RunOffEdge());
             }
         }
@@ -866,14 +867,16 @@ public class Enemy : MonoBehaviour
                 {
                     t = null;
                     runningDir = Vector3.zero;
+                    yield return null;
                     StartCoroutine(RunOffEdge());
                 }
             }
             else if (t.VisibleType == TileType.Teleport)
             {
-                // Teleport tiles are never run onto, so another direction is drawn.
+                // Teleport tiles are never run onto, so another direction is drawn a frame later.
                 t = null;
                 runningDir = Vector3.zero;
+                yield return null;
                 StartCoroutine(RunOffEdge());
             }
             else

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -177,5 +179,40 @@ public class MovementTests
 		At(198, 274, 2.5f);
 		Play.Keys("R", "wait 120");
 		At(202, 274, 0.5f);
+	}
+
+	// Nothing in the game spawns an enemy yet (EnemyController.SpawnEnemy has no caller), so this does what it does,
+	// with the pool's next enemy, onto the given tile.
+	static Enemy SpawnEnemy(int x, int z)
+	{
+		GameObject g = ((List<GameObject>)typeof(EnemyController).GetField("enemyPool", BindingFlags.NonPublic | BindingFlags.Instance)
+			.GetValue(EnemyController.Instance)).First(o => !o.activeInHierarchy);
+		EnemyController.Instance.activeEnemy = g;
+		g.SetActive(true);
+		g.GetComponent<Enemy>().SpawnTile = Play.Tile(x, z);
+		return g.GetComponent<Enemy>();
+	}
+
+	// Steps up to the given frames while the enemy is in play, counting its drops below the tiles.
+	static int Falls(Enemy e, int frames)
+	{
+		int falls = 0;
+		for (int i = 0; i < frames && e.gameObject.activeSelf; i++)
+		{
+			bool above = e.transform.position.y >= 0;
+			Driver.Step(1);
+			if (above && e.transform.position.y < 0) falls++;
+		}
+		return falls;
+	}
+
+	[Fact]
+	public void AnEnemyWalledInByPickupsWaitsWhereItLanded()
+	{
+		foreach (int[] xz in new[] { new[] { 200, 273 }, new[] { 201, 272 }, new[] { 200, 271 }, new[] { 199, 272 } })
+			LevelController.Instance.Level.PlaceInstalledObject("Cube", Play.Tile(xz[0], xz[1]), "Green", 9, null);
+		Enemy e = SpawnEnemy(200, 272);
+		Assert.Equal(0, Falls(e, 600));
+		Assert.Equal(new Vector3(200, 0.5f, 272), e.transform.position);
 	}
 }
