@@ -475,7 +475,7 @@ public class Enemy : MonoBehaviour
 
             int infiniteCheck = 0;
 
-            if (p == null)
+            if (p == null || p.path == null)
             {
                 TileGraph = null;
                 p = new Path_AStar(GetComponent<Enemy>(), LevelController.Instance.Level, spawnTile, GetRandomDestTile());
@@ -645,7 +645,7 @@ public class Enemy : MonoBehaviour
                 }
                 SetEmission();
 
-                if (p == null)
+                if (p == null || p.path == null)
                 {
                     TileGraph = null;
                     p = new Path_AStar(GetComponent<Enemy>(), LevelController.Instance.Level, DestTile, GetRandomDestTile());

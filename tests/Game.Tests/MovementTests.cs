@@ -215,4 +215,14 @@ public class MovementTests
 		Assert.Equal(0, Falls(e, 600));
 		Assert.Equal(new Vector3(200, 0.5f, 272), e.transform.position);
 	}
+
+	[Fact]
+	public void AnEnemyThatCannotReachTheCubeWandersOverTheTiles()
+	{
+		foreach (Tile t in Play.Cube.CurrTile.GetNeighbours())
+			t.ChangeTileTypeOrHeight(TileType.Hidden, 0);
+		Enemy e = SpawnEnemy(200, 272);
+		Assert.Equal(0, Falls(e, 600));
+		Assert.Equal(TileType.Normal, Play.Tile(Mathf.RoundToInt(e.transform.position.x), Mathf.RoundToInt(e.transform.position.z)).VisibleType);
+	}
 }
