@@ -489,6 +489,7 @@ public class Enemy : MonoBehaviour
                     {
                         Debug.Log("Can't find path");
                         runningDir = Vector3.zero;
+                        performingSeperateAction = false;
                         StartCoroutine(RunOffEdge());
                         break;
                     }
@@ -845,7 +846,10 @@ public class Enemy : MonoBehaviour
         {
             t = LevelController.Instance.Level.GetTileAt((int)transform.position.x + (int)runningDir.x, (int)transform.position.z + (int)runningDir.z);
 
-            if (t.InstalledCubes.Count > 0 || t.InstalledObject != null)
+            // Past the level's edge there is no tile, so the enemy falls from the one it stands on.
+            if (t == null)
+                StartCoroutine(KillEnemy(CurrTile, false));
+            else if (t.InstalledCubes.Count > 0 || t.InstalledObject != null)
             {
                 t = null;
                 runningDir = Vector3.zero;

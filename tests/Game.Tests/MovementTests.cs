@@ -225,4 +225,13 @@ public class MovementTests
 		Assert.Equal(0, Falls(e, 600));
 		Assert.Equal(TileType.Normal, Play.Tile(Mathf.RoundToInt(e.transform.position.x), Mathf.RoundToInt(e.transform.position.z)).VisibleType);
 	}
+
+	[Fact]
+	public void AnEnemyLandingWhereNoPathLeadsRunsOffTheLevelsEdgeAndFalls()
+	{
+		// Beside the corner, out of every range, with teleport pads north and east: it can only run south or west.
+		Play.Tile(1, 2).ChangeTileTypeOrHeight(TileType.Teleport, 0);
+		Play.Tile(2, 1).ChangeTileTypeOrHeight(TileType.Teleport, 0);
+		Assert.Equal(1, Falls(SpawnEnemy(1, 1), 600));
+	}
 }
