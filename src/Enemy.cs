@@ -426,6 +426,7 @@ public class Enemy : MonoBehaviour
                 transform.position = Vector3.MoveTowards(transform.position, pos, fallSpeed * Time.deltaTime);
                 yield return null;
             }
+            falls++;
             if (falls >= 3)
             {
                 TileDistanceController.Instance.UnregisterPlayerMovedCallback(OnPlayerMoved);
@@ -439,10 +440,10 @@ public class Enemy : MonoBehaviour
                 EnemyController.Instance.activeEnemy = null;
                 gameObject.SetActive(false);
             }
-            falls++;
-            // After the third fall the object is already inactive here, so this assignment stops
-            // in StartPathing.
-            SpawnTile = TileDistanceController.Instance.GetEnemySpawnTile(currentCube);
+            else
+            {
+                SpawnTile = TileDistanceController.Instance.GetEnemySpawnTile(currentCube);
+            }
         }
         else
         {

@@ -234,4 +234,14 @@ public class MovementTests
 		Play.Tile(2, 1).ChangeTileTypeOrHeight(TileType.Teleport, 0);
 		Assert.Equal(1, Falls(SpawnEnemy(1, 1), 600));
 	}
+
+	[Fact]
+	public void AnEnemyLandingOnHiddenTilesLeavesPlayAfterThreeFalls()
+	{
+		foreach (Tile t in TileDistanceController.Instance.GetAllTiles().Where(t => t != Play.Cube.CurrTile))
+			t.ChangeTileTypeOrHeight(TileType.Hidden, 0);
+		Enemy e = SpawnEnemy(200, 272);
+		Assert.Equal(3, Falls(e, 3000));
+		Assert.Null(EnemyController.Instance.activeEnemy);
+	}
 }
