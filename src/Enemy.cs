@@ -430,11 +430,13 @@ public class Enemy : MonoBehaviour
             if (falls >= 3)
             {
                 TileDistanceController.Instance.UnregisterPlayerMovedCallback(OnPlayerMoved);
+                haveCallback = false;
                 if (CurrTile != null)
                     CurrTile.UnregisterTileChangedCallback(OnCurrTileChanged);
 
                 CameraController.Instance.UnregisterCamDirectionChanged(OnDirectionChanged);
                 CubeController.Instance.UnregisterControlSwappedCallback(OnCubeSwapped);
+                spawnTile = null;
 
                 falls = 0;
                 EnemyController.Instance.activeEnemy = null;
@@ -713,11 +715,13 @@ public class Enemy : MonoBehaviour
         if (falls >= 3)
         {
             TileDistanceController.Instance.UnregisterPlayerMovedCallback(OnPlayerMoved);
+            haveCallback = false;
             if (CurrTile != null)
                 CurrTile.UnregisterTileChangedCallback(OnCurrTileChanged);
 
             CameraController.Instance.UnregisterCamDirectionChanged(OnDirectionChanged);
             CubeController.Instance.UnregisterControlSwappedCallback(OnCubeSwapped);
+            spawnTile = null;
 
             falls = 0;
             EnemyController.Instance.activeEnemy = null;

@@ -236,12 +236,25 @@ public class MovementTests
 	}
 
 	[Fact]
-	public void AnEnemyLandingOnHiddenTilesLeavesPlayAfterThreeFalls()
+	public void AnEnemyLandingOnHiddenTilesLeavesPlayAfterThreeFallsAndComesBackFollowingMovesAndTurns()
 	{
 		foreach (Tile t in TileDistanceController.Instance.GetAllTiles().Where(t => t != Play.Cube.CurrTile))
 			t.ChangeTileTypeOrHeight(TileType.Hidden, 0);
 		Enemy e = SpawnEnemy(200, 272);
 		Assert.Equal(3, Falls(e, 3000));
 		Assert.Null(EnemyController.Instance.activeEnemy);
+
+		// Back from the pool onto a shown tile (the turn shows the tiles again), it searches a new path, with a new
+		// tile graph, when the cube moves and when the view turns.
+		Go("A");
+		e = SpawnEnemy(200, 273);
+		while (e.transform.position.y > 0.5f) Driver.Step(1);
+		Play.Keys("wait 1");
+		Path_TileGraph graph = e.TileGraph;
+		Play.Keys("UpArrow", "wait 20");
+		Assert.NotSame(graph, e.TileGraph);
+		graph = e.TileGraph;
+		Play.Keys("D");
+		Assert.NotSame(graph, e.TileGraph);
 	}
 }
