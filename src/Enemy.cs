@@ -349,7 +349,7 @@ public class Enemy : MonoBehaviour
     {
         speed = 9;
 
-        float dist = Mathf.Abs(transform.position.y - DestTile.VisibleY + 0.5f);
+        float dist = Mathf.Abs(transform.position.y - DestTile.VisibleY - 0.5f);
 
         float moveThisFrame = speed * Time.deltaTime;
         float percentageIncrease = moveThisFrame / dist;
