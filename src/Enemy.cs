@@ -349,7 +349,7 @@ public class Enemy : MonoBehaviour
     {
         speed = 9;
 
-        float dist = Mathf.Abs(transform.position.y - DestTile.VisibleY + 0.5f);
+        float dist = Mathf.Abs(transform.position.y - DestTile.VisibleY - 0.5f);
 
         float moveThisFrame = speed * Time.deltaTime;
         float percentageIncrease = moveThisFrame / dist;
@@ -426,23 +426,26 @@ public class Enemy : MonoBehaviour
                 transform.position = Vector3.MoveTowards(transform.position, pos, fallSpeed * Time.deltaTime);
                 yield return null;
             }
+            falls++;
             if (falls >= 3)
             {
                 TileDistanceController.Instance.UnregisterPlayerMovedCallback(OnPlayerMoved);
+                haveCallback = false;
                 if (CurrTile != null)
                     CurrTile.UnregisterTileChangedCallback(OnCurrTileChanged);
 
                 CameraController.Instance.UnregisterCamDirectionChanged(OnDirectionChanged);
                 CubeController.Instance.UnregisterControlSwappedCallback(OnCubeSwapped);
+                spawnTile = null;
 
                 falls = 0;
                 EnemyController.Instance.activeEnemy = null;
                 gameObject.SetActive(false);
             }
-            falls++;
-            // After the third fall the object is already inactive here, so this assignment stops
-            // in StartPathing.
-            SpawnTile = TileDistanceController.Instance.GetEnemySpawnTile(currentCube);
+            else
+            {
+                SpawnTile = TileDistanceController.Instance.GetEnemySpawnTile(currentCube);
+            }
         }
         else
         {
@@ -475,7 +478,7 @@ public class Enemy : MonoBehaviour
 
             int infiniteCheck = 0;
 
-            if (p == null)
+            if (p == null || p.path == null)
             {
                 TileGraph = null;
                 p = new Path_AStar(GetComponent<Enemy>(), LevelController.Instance.Level, spawnTile, GetRandomDestTile());
@@ -489,6 +492,7 @@ public class Enemy : MonoBehaviour
                     {
                         Debug.Log("Can't find path");
                         runningDir = Vector3.zero;
+                        performingSeperateAction = false;
                         StartCoroutine(RunOffEdge());
                         break;
                     }
@@ -645,7 +649,7 @@ public class Enemy : MonoBehaviour
                 }
                 SetEmission();
 
-                if (p == null)
+                if (p == null || p.path == null)
                 {
                     TileGraph = null;
                     p = new Path_AStar(GetComponent<Enemy>(), LevelController.Instance.Level, DestTile, GetRandomDestTile());
@@ -711,11 +715,13 @@ public class Enemy : MonoBehaviour
         if (falls >= 3)
         {
             TileDistanceController.Instance.UnregisterPlayerMovedCallback(OnPlayerMoved);
+            haveCallback = false;
             if (CurrTile != null)
                 CurrTile.UnregisterTileChangedCallback(OnCurrTileChanged);
 
             CameraController.Instance.UnregisterCamDirectionChanged(OnDirectionChanged);
             CubeController.Instance.UnregisterControlSwappedCallback(OnCubeSwapped);
+            spawnTile = null;
 
             falls = 0;
             EnemyController.Instance.activeEnemy = null;
@@ -831,12 +837,13 @@ public class Enemy : MonoBehaviour
             t = tiles[Random.Range(0, tiles.Length)];
             runningDir = new Vector3(t.X, transform.position.y, t.Z) - transform.position;
 
-            // A blocked tile restarts the coroutine with a new random direction, and t is cleared
-            // so this run does nothing more.
+            // A blocked tile restarts the coroutine with a new random direction a frame later, and t
+            // is cleared so this run does nothing more.
             if (t.InstalledCubes.Count > 0 || t.InstalledObject != null)
             {
                 t = null;
                 runningDir = Vector3.zero;
+                yield return null;
                 StartCoroutine(RunOffEdge());
             }
         }
@@ -844,7 +851,10 @@ public class Enemy : MonoBehaviour
         {
             t = LevelController.Instance.Level.GetTileAt((int)transform.position.x + (int)runningDir.x, (int)transform.position.z + (int)runningDir.z);
 
-            if (t.InstalledCubes.Count > 0 || t.InstalledObject != null)
+            // Past the level's edge there is no tile, so the enemy falls from the one it stands on.
+            if (t == null)
+                StartCoroutine(KillEnemy(CurrTile, false));
+            else if (t.InstalledCubes.Count > 0 || t.InstalledObject != null)
             {
                 t = null;
                 runningDir = Vector3.zero;
@@ -866,14 +876,16 @@ public class Enemy : MonoBehaviour
                 {
                     t = null;
                     runningDir = Vector3.zero;
+                    yield return null;
                     StartCoroutine(RunOffEdge());
                 }
             }
             else if (t.VisibleType == TileType.Teleport)
             {
-                // Teleport tiles are never run onto, so another direction is drawn.
+                // Teleport tiles are never run onto, so another direction is drawn a frame later.
                 t = null;
                 runningDir = Vector3.zero;
+                yield return null;
                 StartCoroutine(RunOffEdge());
             }
             else

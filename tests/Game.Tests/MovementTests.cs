@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -181,5 +183,82 @@ public class MovementTests
 		Go("X", "S", "RightArrow", "Space", "UpArrow");
 		Play.Keys("R", "wait 120");
 		At(202, 274, 1.5f);
+	}
+
+	// Nothing in the game spawns an enemy yet (EnemyController.SpawnEnemy has no caller), so this does what it does,
+	// with the pool's next enemy, onto the given tile.
+	static Enemy SpawnEnemy(int x, int z)
+	{
+		GameObject g = ((List<GameObject>)typeof(EnemyController).GetField("enemyPool", BindingFlags.NonPublic | BindingFlags.Instance)
+			.GetValue(EnemyController.Instance)).First(o => !o.activeInHierarchy);
+		EnemyController.Instance.activeEnemy = g;
+		g.SetActive(true);
+		g.GetComponent<Enemy>().SpawnTile = Play.Tile(x, z);
+		return g.GetComponent<Enemy>();
+	}
+
+	// Steps up to the given frames while the enemy is in play, counting its drops below the tiles.
+	static int Falls(Enemy e, int frames)
+	{
+		int falls = 0;
+		for (int i = 0; i < frames && e.gameObject.activeSelf; i++)
+		{
+			bool above = e.transform.position.y >= 0;
+			Driver.Step(1);
+			if (above && e.transform.position.y < 0) falls++;
+		}
+		return falls;
+	}
+
+	[Fact]
+	public void AnEnemyWalledInByPickupsWaitsWhereItLanded()
+	{
+		foreach (int[] xz in new[] { new[] { 200, 273 }, new[] { 201, 272 }, new[] { 200, 271 }, new[] { 199, 272 } })
+			LevelController.Instance.Level.PlaceInstalledObject("Cube", Play.Tile(xz[0], xz[1]), "Green", 9, null);
+		Enemy e = SpawnEnemy(200, 272);
+		Assert.Equal(0, Falls(e, 600));
+		Assert.Equal(new Vector3(200, 0.5f, 272), e.transform.position);
+	}
+
+	[Fact]
+	public void AnEnemyThatCannotReachTheCubeWandersOverTheTiles()
+	{
+		foreach (Tile t in Play.Cube.CurrTile.GetNeighbours())
+			t.ChangeTileTypeOrHeight(TileType.Hidden, 0);
+		Enemy e = SpawnEnemy(200, 272);
+		Assert.Equal(0, Falls(e, 600));
+		Assert.Equal(TileType.Normal, Play.Tile(Mathf.RoundToInt(e.transform.position.x), Mathf.RoundToInt(e.transform.position.z)).VisibleType);
+	}
+
+	[Fact]
+	public void AnEnemyLandingWhereNoPathLeadsRunsOffTheLevelsEdgeAndFalls()
+	{
+		// Beside the corner, out of every range, with teleport pads north and east: it can only run south or west.
+		Play.Tile(1, 2).ChangeTileTypeOrHeight(TileType.Teleport, 0);
+		Play.Tile(2, 1).ChangeTileTypeOrHeight(TileType.Teleport, 0);
+		Assert.Equal(1, Falls(SpawnEnemy(1, 1), 600));
+	}
+
+	[Fact]
+	public void AnEnemyLandingOnHiddenTilesLeavesPlayAfterThreeFallsAndComesBackFollowingMovesAndTurns()
+	{
+		foreach (Tile t in TileDistanceController.Instance.GetAllTiles().Where(t => t != Play.Cube.CurrTile))
+			t.ChangeTileTypeOrHeight(TileType.Hidden, 0);
+		Enemy e = SpawnEnemy(200, 272);
+		Assert.Equal(3, Falls(e, 3000));
+		Assert.Null(EnemyController.Instance.activeEnemy);
+
+		// Back from the pool onto a shown tile (the turn shows the tiles again), it searches a new path, with a new
+		// tile graph, when the cube moves and when the view turns.
+		Go("A");
+		e = SpawnEnemy(200, 273);
+		while (e.transform.position.y > 0.5f) Driver.Step(1);
+		Play.Keys("wait 1");
+		Path_TileGraph graph = e.TileGraph;
+		Play.Keys("UpArrow", "wait 20");
+		Assert.NotSame(graph, e.TileGraph);
+		graph = e.TileGraph;
+		Play.Keys("D");
+		Assert.NotSame(graph, e.TileGraph);
 	}
 }
