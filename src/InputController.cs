@@ -70,7 +70,9 @@ public class InputController : MonoBehaviour {
 
     void CheckFForCubeDeath()
     {
-        if (Input.GetKeyDown(KeyCode.F))
+        // While the controlled cube teleports (a swap, a pink teleport or a return), what moves it
+        // still needs it.
+        if (Input.GetKeyDown(KeyCode.F) && !currentCube.Teleporting)
         {
             CubeDeath.Instance.KillAllSecondaryCubes(currentCube);
         }

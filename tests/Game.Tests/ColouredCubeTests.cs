@@ -134,6 +134,17 @@ public class ColouredCubeTests
 		Assert.Equal(CubeType.Yellow, Play.Cube.CubeType);
 	}
 
+	// F while the two cubes still teleport waits too: a later F leaves the white cube alone, in place and whole.
+	[Fact]
+	public void FWhileTheSwapTeleportsIsIgnored()
+	{
+		FourCubes();
+		Play.Keys("Space", "wait 20", "X", "wait 5", "Return", "wait 5");
+		Assert.Equal("", Play.Errors("F", "wait 60", "F", "wait 60"));
+		At(Assert.Single(CubeController.Instance.Cubes), 199, 15);
+		Assert.Equal(Vector3.one, CubeVisualsController.Instance.cubeMap[Play.Cube].transform.localScale);
+	}
+
 	// F while a swap target is being chosen gives control to white and ends the choice, so X offers white's helpers.
 	[Fact]
 	public void FWhileChoosingASwapTargetEndsTheChoice()
