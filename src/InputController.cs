@@ -53,7 +53,7 @@ public class InputController : MonoBehaviour {
         }
         CheckSpaceBar();
         CheckEForPulse();
-        CheckCForSwap();
+        CheckXForSwap();
         CheckReturnForSwapCommit();
         CheckQForCameraView();
         CheckFForCubeDeath();
@@ -111,7 +111,7 @@ public class InputController : MonoBehaviour {
     /// X aborts an active swap, or else an active teleport. Otherwise it starts one by colour:
     /// Yellow, or cubeIsYellow being set, starts a swap, and Pink starts a teleport.
     /// </summary>
-    void CheckCForSwap()
+    void CheckXForSwap()
     {
         if(Input.GetKeyDown(KeyCode.X) && CameraController.Instance.SwapActive)
         {
@@ -349,8 +349,8 @@ public class InputController : MonoBehaviour {
             {
                 if(cube.CubeType == CubeType.Green)
                 {
-                    int cubeCount = CubeController.Instance.GreenPathTiles.Count;
-                    for (int i = 0; i < cubeCount; i++)
+                    int pathTileCount = CubeController.Instance.GreenPathTiles.Count;
+                    for (int i = 0; i < pathTileCount; i++)
                     {
                         CubeController.Instance.GreenPathTiles[i].IsGreenPath = false;
                     }
@@ -450,8 +450,8 @@ public class InputController : MonoBehaviour {
         }
         else if (tileValidation.ValidMove(cube, destTile) && tileValidation.SurviveMove(cube, destTile) && !destTile.IsGreenPath)
         {
-            int cubeCount = CubeController.Instance.GreenPathTiles.Count;
-            for (int i = 0; i < cubeCount; i++)
+            int pathTileCount = CubeController.Instance.GreenPathTiles.Count;
+            for (int i = 0; i < pathTileCount; i++)
             {
                 CubeController.Instance.GreenPathTiles[i].IsGreenPath = false;
                   
