@@ -202,11 +202,11 @@ public class BuildModeController_Builder : MonoBehaviour
 		{
 			// This reuses teleportLinkGO so that SetMode_Cancel also destroys the door line.
 			teleportLinkGO = new GameObject();
-			LineRenderer teleportLine = teleportLinkGO.AddComponent<LineRenderer>();
-			teleportLine.SetPosition(0, new Vector3(selectedTile.X, 1, selectedTile.Z));
-			teleportLine.SetPosition(1, new Vector3(selectedTile.LinkedDoorTile.X, 1, selectedTile.LinkedDoorTile.Z));
-			teleportLine.startWidth = 0.2f;
-			teleportLine.endWidth = 0.2f;
+			LineRenderer doorLine = teleportLinkGO.AddComponent<LineRenderer>();
+			doorLine.SetPosition(0, new Vector3(selectedTile.X, 1, selectedTile.Z));
+			doorLine.SetPosition(1, new Vector3(selectedTile.LinkedDoorTile.X, 1, selectedTile.LinkedDoorTile.Z));
+			doorLine.startWidth = 0.2f;
+			doorLine.endWidth = 0.2f;
 		}
 	}
 

@@ -272,8 +272,8 @@ public class CameraController : MonoBehaviour
 
         if (TeleportActive)
         {
-            float swapSpeed = GetFollowSpeed();
-            Camera.main.fieldOfView = Mathf.Lerp(Camera.main.fieldOfView, Mathf.Clamp(swapSpeed, fovSetting, 100), .5f * Time.deltaTime);
+            float teleportSpeed = GetFollowSpeed();
+            Camera.main.fieldOfView = Mathf.Lerp(Camera.main.fieldOfView, Mathf.Clamp(teleportSpeed, fovSetting, 100), .5f * Time.deltaTime);
             return;
         }
 

@@ -118,10 +118,10 @@ public static class CloudXML {
 
 			if(Prefs.GetString("QuitTime")!=string.Empty) {
 				DateTime QuitTime = DateTime.FromBinary(Convert.ToInt64(Prefs.GetString("QuitTime")));
-				DateTime currentDateTime = DateTime.FromBinary(Convert.ToInt64(node.Attributes[0].Value));
+				DateTime cloudQuitTime = DateTime.FromBinary(Convert.ToInt64(node.Attributes[0].Value));
 				DateTime onlineTime = DateTime.Now;
 
-				TimeSpan onlineDiff = onlineTime.Subtract(currentDateTime);
+				TimeSpan onlineDiff = onlineTime.Subtract(cloudQuitTime);
 				TimeSpan diff = onlineTime.Subtract(QuitTime);
 
 				if(diff < onlineDiff)
@@ -178,9 +178,9 @@ public static class CloudXML {
 			
 			node = node.NextSibling;
 
-			int num;
-			if(int.TryParse(node.Attributes[0].Value,out num)) {
-				Prefs.SetInt ("Current_Zone", num);
+			int zone;
+			if(int.TryParse(node.Attributes[0].Value,out zone)) {
+				Prefs.SetInt ("Current_Zone", zone);
 			}
 			
 		}

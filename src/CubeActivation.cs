@@ -343,29 +343,29 @@ public class CubeActivation : MonoBehaviour {
     private List<GameObject> SortCubeListForDirection(List<GameObject> gos) {
         List<GameObject> tempList = new List<GameObject>();
 
-        int tempVal = (int)CameraController.Instance.CamDirection;
+        int directionIndex = (int)CameraController.Instance.CamDirection;
         for (int i = 0; i < 4; i++) {
             // add 0 and then fix rotation
-            tempList.Add(gos[tempVal]);
+            tempList.Add(gos[directionIndex]);
 
-            if (tempVal == 3) {
-                tempVal = 0;
+            if (directionIndex == 3) {
+                directionIndex = 0;
             } else {
-                tempVal += 1;
+                directionIndex += 1;
             }
         }
 
         List<GameObject> finalList = new List<GameObject>();
 
         if (rotationValue > 0) {
-            int tempVal1 = 4 - rotationValue;
+            int rotatedIndex = 4 - rotationValue;
             for (int i = 0; i < 4; i++) {
-                finalList.Add(tempList[tempVal1]);
+                finalList.Add(tempList[rotatedIndex]);
 
-                if (tempVal1 == 3) {
-                    tempVal1 = 0;
+                if (rotatedIndex == 3) {
+                    rotatedIndex = 0;
                 } else {
-                    tempVal1 += 1;
+                    rotatedIndex += 1;
                 }
             }
 

@@ -31,8 +31,8 @@ public class CubeDeath : MonoBehaviour {
     private void Start() {
         // The initial respawn tile is the current zone's return position, with its coordinates
         // truncated to int.
-        Vector3 respawnTile = ZoneController.Instance.returnTilePositions[Prefs.GetInt("Current_Zone")];
-        RespawnTile = LevelController.Instance.Level.GetTileAt((int)respawnTile.x, (int)respawnTile.z);
+        Vector3 respawnPosition = ZoneController.Instance.returnTilePositions[Prefs.GetInt("Current_Zone")];
+        RespawnTile = LevelController.Instance.Level.GetTileAt((int)respawnPosition.x, (int)respawnPosition.z);
     }
 
     /// <summary>
@@ -280,8 +280,8 @@ public class CubeDeath : MonoBehaviour {
             fadePanel.color = newColor;
 
             // Respawn cube at respawn tile location
-            Vector3 respawnTile = ZoneController.Instance.returnTilePositions[cube.CurrTile.ZoneIndex];
-            RespawnTile = LevelController.Instance.Level.GetTileAt((int)respawnTile.x, (int)respawnTile.z);
+            Vector3 respawnPosition = ZoneController.Instance.returnTilePositions[cube.CurrTile.ZoneIndex];
+            RespawnTile = LevelController.Instance.Level.GetTileAt((int)respawnPosition.x, (int)respawnPosition.z);
 
             // Resets the respawn tile to Normal at the height for the current camera direction.
             RespawnTile.ChangeTileTypeOrHeight(TileType.Normal, RespawnTile.TileDirectionY[(int)CameraController.Instance.CamDirection]);

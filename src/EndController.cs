@@ -274,8 +274,8 @@ public class EndController : MonoBehaviour
 		// Five spawned orbs plus whiteOrb make six to start the branching.
 		for(int i = 0; i < 5; i ++) 
 		{ 
-			GameObject ps = ObjectPool.Spawn(whiteOrb, new Vector3(202, 5.5f, 738), Quaternion.identity); 
-			orbList.Add(ps); 
+			GameObject orb = ObjectPool.Spawn(whiteOrb, new Vector3(202, 5.5f, 738), Quaternion.identity); 
+			orbList.Add(orb); 
 		} 
 		orbList.Add(whiteOrb); 
 
@@ -482,8 +482,8 @@ public class EndController : MonoBehaviour
 			{ 
 				for(int n = 0; n < 2; n ++) 
 				{ 
-					GameObject ps = ObjectPool.Spawn(whiteOrb, orbList[i].transform.position, Quaternion.identity); 
-					orbList.Add(ps); 
+					GameObject orb = ObjectPool.Spawn(whiteOrb, orbList[i].transform.position, Quaternion.identity); 
+					orbList.Add(orb); 
 				} 
 			} 
 			StartCoroutine(SparkBranching(orbList)); 

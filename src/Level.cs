@@ -69,12 +69,12 @@ public class Level : IXmlSerializable
 		return cube;
 	}
 
-	// n is the zone index; a null or empty relicType leaves the default.
-	public InstalledObject PlaceInstalledObject(string objectType, Tile tile, string objectColor, int n, string relicType)
+	// A null or empty relicType leaves the default.
+	public InstalledObject PlaceInstalledObject(string objectType, Tile tile, string objectColor, int zoneIndex, string relicType)
 	{
 		InstalledObject obj = InstalledObject.PlaceInstance(InstalledObject.CreatePrototype(objectType, objectColor), tile, objectColor);
 		if (obj == null) return null;
-		obj.ZoneIndex = n;
+		obj.ZoneIndex = zoneIndex;
 		if (!string.IsNullOrEmpty(relicType)) obj.relicType = Enum.Parse<RelicType>(relicType);
 		installedObjects.Add(obj);
 		if (cbInstalledObjectPlaced != null) cbInstalledObjectPlaced(obj);

@@ -58,17 +58,17 @@ public class OrbController : MonoBehaviour
     {
         List<Vector3> pathVectors = new List<Vector3>();
 
-        Transform tileTrans = cubeVisuals.cubeMap[currentCube].transform;
+        Transform cubeTrans = cubeVisuals.cubeMap[currentCube].transform;
 
         RaycastHit hit;
-        Ray ray = new Ray(transform.position, tileTrans.position - transform.position);
-        // The three points are added only if the ray hits the tile's own collider within 20 units;
+        Ray ray = new Ray(transform.position, cubeTrans.position - transform.position);
+        // The three points are added only if the ray hits the cube's own collider within 20 units;
         // otherwise the path is empty.
-        if (Physics.Raycast(ray, out hit, 20) && hit.collider.transform == tileTrans)
+        if (Physics.Raycast(ray, out hit, 20) && hit.collider.transform == cubeTrans)
         {
             pathVectors.Add(transform.position - hit.normal);
-            pathVectors.Add(tileTrans.position + hit.normal);
-            pathVectors.Add(tileTrans.position);
+            pathVectors.Add(cubeTrans.position + hit.normal);
+            pathVectors.Add(cubeTrans.position);
         }
         return pathVectors.ToArray();
     }

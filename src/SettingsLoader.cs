@@ -70,8 +70,8 @@ using System.IO;
       if (menuStage == MenuStage.Off)
       {
         // write the settings to the save file
-        string items = JsonUtility.ToJson(settings, true);
-        File.WriteAllText(Application.persistentDataPath + "/gamesettings.json", items);
+        string json = JsonUtility.ToJson(settings, true);
+        File.WriteAllText(Application.persistentDataPath + "/gamesettings.json", json);
 
         // set the settings stage so next time the user opens the pause/settings menu
         // it will jump to the title select thingy in the first index

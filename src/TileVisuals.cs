@@ -476,7 +476,7 @@ public class TileVisuals : MonoBehaviour {
 		Material mat = render.material;
 		mat.EnableKeyword ("_EMISSION");
 		// Saved so the emission can be restored once the button is released.
-		Color buttonOrange = mat.GetColor ("_EmissionColor");
+		Color originalEmission = mat.GetColor ("_EmissionColor");
 		// Runs until ButtonActive goes false, for example when the tile shrinks during a change.
 		while (tile.ButtonActive)
 		{
@@ -488,8 +488,7 @@ public class TileVisuals : MonoBehaviour {
 			yield return null;
 		}
 		originMesh.mesh = Resources.Load<MeshFilter> ("Prefabs/Tiles/" + "Button").sharedMesh;
-		Color finalColor2 = buttonOrange;
-		mat.SetColor ("_EmissionColor", finalColor2);
+		mat.SetColor ("_EmissionColor", originalEmission);
 		render.material = mat;
 	}
 

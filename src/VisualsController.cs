@@ -127,9 +127,9 @@ public class VisualsController : MonoBehaviour
         LevelController.Instance.Level.RegisterTileChanged(OnTileChanged);
         LevelController.Instance.Level.RegisterInstalledObjectPlaced(OnInstalledObjectPlaced);
 
-        foreach (var InstalledObject in LevelController.Instance.Level.installedObjects)
+        foreach (var obj in LevelController.Instance.Level.installedObjects)
         {
-            OnInstalledObjectPlaced(InstalledObject);
+            OnInstalledObjectPlaced(obj);
         }
     }
 
@@ -231,7 +231,7 @@ public class VisualsController : MonoBehaviour
 		while(tileGameObjectMap.Count > 0)
 		{
 			Tile tile = tileGameObjectMap.Keys.First();
-			GameObject gameObject = tileGameObjectMap[tile];
+			GameObject tileGO = tileGameObjectMap[tile];
 
 			// Removing the key before destroying shrinks the map by one each pass, so the loop
 			// ends.
@@ -239,7 +239,7 @@ public class VisualsController : MonoBehaviour
 
 			tile.UnregisterTileChangedCallback(OnTileChanged);
 
-			Destroy(gameObject);
+			Destroy(tileGO);
 		}
 
 		SceneManager.LoadScene("Builder Scene");
