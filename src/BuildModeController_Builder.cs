@@ -274,7 +274,7 @@ public class BuildModeController_Builder : MonoBehaviour
 
 	public void PreviousColor()
 	{
-		if(objectColor > 0)
+		if(objectColor > ObjectColor.White)
 		{
 			objectColor--;
 			objectColorValueText.text = objectColor.ToString();

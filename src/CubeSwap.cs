@@ -285,7 +285,7 @@ public class CubeSwap : MonoBehaviour {
         CameraController.Instance.SwapActive = false;
         cube.CubeType = CubeType.Yellow;
         CubeVisualsController.Instance.cubeMap[cube].GetComponent<MeshRenderer>().material = Resources.Load<Material>("Materials/Cube/Material_Cube_Yellow");
-        GameObject.Find("Orb").GetComponent<Light>().color = orbColors[3];
+        GameObject.Find("Orb").GetComponent<Light>().color = orbColors[(int)CubeType.Yellow];
         TurnOnEmission(cube);
         swapCubeInFocus = null;
         CameraController.Instance.TriggerTileCheckWithCameraCB();
@@ -303,7 +303,7 @@ public class CubeSwap : MonoBehaviour {
         bool isYellow = true;
         Material yellowMat = Resources.Load<Material>("Materials/Cube/Material_Cube_Yellow");
         Material otherMat = Resources.Load<Material>("Materials/Cube/Material_Cube_" + swapCubeInFocus.CubeType.ToString());
-        Color yellowLight = orbColors[3];
+        Color yellowLight = orbColors[(int)CubeType.Yellow];
         Color otherLight = orbColors[(int)swapCubeInFocus.CubeType];
         GameObject cubeGO = CubeVisualsController.Instance.cubeMap[cube];
         Light orbLight = GameObject.Find("Orb").GetComponent<Light>();

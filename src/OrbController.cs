@@ -159,7 +159,7 @@ public class OrbController : MonoBehaviour
     {
         ParticleSystem ps = GetComponent<ParticleSystem>();
         ParticleSystem.MainModule main = ps.main;
-        main.startColor = orbColors[0];
-        GetComponent<Light>().color = orbColors[0];
+        main.startColor = orbColors[(int)CubeType.White];
+        GetComponent<Light>().color = orbColors[(int)CubeType.White];
     }
 }
