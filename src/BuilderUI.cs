@@ -5,9 +5,6 @@ using UnityEngine;
 /// </summary>
 public class BuilderUI : MonoBehaviour {
 
-    public BuilderUI() {
-    }
-
     void Start () {
 		
 	}

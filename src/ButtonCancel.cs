@@ -29,7 +29,6 @@ public class ButtonCancel : MonoBehaviour
         if(value)
         {
             activeButtonTiles = allButtonTiles.FindAll(t => t.ButtonActive);
-            Tile tile = activeButtonTiles[0];
             activeButtonTiles[0] = null;
         }
     }

@@ -124,7 +124,7 @@ public class CubePortal : MonoBehaviour
         // direction, at zero scale.
         CubeVisualsController.Instance.SetCubeVisualPosition(cube, new Vector3(destTile.X, destTile.TileDirectionY[(int)CameraController.Instance.CamDirection] - 1.0f, destTile.Z));
         Vector3 scale = Vector3.zero;
-        pos = new Vector3((float)destTile.X, -1.0f, (float)destTile.Z);
+        pos = new Vector3(destTile.X, -1.0f, destTile.Z);
         cube.DestTile = destTile;
 
         CubeVisualsController.Instance.SetCubeVisualScale(cube, scale);

@@ -178,7 +178,7 @@ public class CubeVisualsController : MonoBehaviour
         filter.mesh = Resources.Load<MeshFilter>("Prefabs/Cube").sharedMesh;
         cube_go.GetComponent<MeshRenderer>().enabled = true;
 
-        BoxCollider colliderBox = cube_go.AddComponent<BoxCollider>() as BoxCollider;
+        BoxCollider colliderBox = cube_go.AddComponent<BoxCollider>();
         colliderBox.isTrigger = true;
         cube_go.AddComponent<AudioSource>();
         cube_go.GetComponent<AudioSource>().spatialBlend = .4f;
