@@ -48,10 +48,7 @@ public class CameraController_Builder : MonoBehaviour
 			// directions is indexed by the enum value, so it needs one transform per
 			// CameraDirection in enum order.
 			transform.localRotation = directions[(int)CamDirection].rotation;
-			if(cbCameraDirectionChanged != null)
-			{
-				cbCameraDirectionChanged(CamDirection);
-			}
+			TriggerTileCheckWithCameraCB();
 		}
 
 		if(Input.GetKeyDown(KeyCode.D))
@@ -67,10 +64,7 @@ public class CameraController_Builder : MonoBehaviour
 
 			directionText.text = CamDirection.ToString();
 			transform.localRotation = directions[(int)CamDirection].rotation;
-			if(cbCameraDirectionChanged != null)
-			{
-				cbCameraDirectionChanged(CamDirection);
-			}
+			TriggerTileCheckWithCameraCB();
 		}
 	}
 
@@ -87,10 +81,7 @@ public class CameraController_Builder : MonoBehaviour
 
 		directionText.text = CamDirection.ToString();
 		transform.localRotation = directions[(int)CamDirection].rotation;
-		if(cbCameraDirectionChanged != null)
-		{
-			cbCameraDirectionChanged(CamDirection);
-		}
+		TriggerTileCheckWithCameraCB();
 	}
 
 	public void PreviousDirection()
@@ -106,10 +97,7 @@ public class CameraController_Builder : MonoBehaviour
 
 		directionText.text = CamDirection.ToString();
 		transform.localRotation = directions[(int)CamDirection].rotation;
-		if(cbCameraDirectionChanged != null)
-		{
-			cbCameraDirectionChanged(CamDirection);
-		}
+		TriggerTileCheckWithCameraCB();
 	}
 
 	public void TriggerTileCheckWithCameraCB()
