@@ -399,12 +399,13 @@ public class TileDistanceController : MonoBehaviour
         int randomIndex = 0;
         // Draws until it finds a tile with no cubes on it, no installed object and a type other
         // than Empty. With no such tile in the range, or an empty range, it returns null.
-        if (!cubeTileDistMap[cube].Exists(t => t.InstalledCubes.Count == 0 && t.InstalledObject == null && t.VisibleType != TileType.Empty))
+        Predicate<Tile> isFree = t => t.InstalledCubes.Count == 0 && t.InstalledObject == null && t.VisibleType != TileType.Empty;
+        if (!cubeTileDistMap[cube].Exists(isFree))
             return null;
         while (returnTile == null)
         {
             randomIndex = UnityEngine.Random.Range(0, cubeTileDistMap[cube].Count);
-            if (cubeTileDistMap[cube][randomIndex].InstalledCubes.Count == 0 && cubeTileDistMap[cube][randomIndex].InstalledObject == null && cubeTileDistMap[cube][randomIndex].VisibleType != TileType.Empty)
+            if (isFree(cubeTileDistMap[cube][randomIndex]))
             {
                 returnTile = cubeTileDistMap[cube][randomIndex];
             }
